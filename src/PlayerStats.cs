@@ -311,7 +311,7 @@ public class PlayerStats : MonoBehaviour {
         float y = 0;                                                //  Source: https://msdn.microsoft.com/en-us/library/system.int32.tryparse(v=vs.110).aspx
         y = float.TryParse(strings[2], out y) ? y : 0;
 
-        FadeLoader.HardLoad(SceneManager.GetSceneByBuildIndex(i).name, new Vector2(x,y));
+        FadeLoader.HardLoad(SceneManager.GetSceneByBuildIndex(i).name, new Vector2(x,y), 1, 1);
 
     }
 

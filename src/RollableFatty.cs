@@ -15,17 +15,17 @@ public class RollableFatty : PhysicsBase {
 	}
 
 	protected override void SetRaycasts () {
-		AddRaycaster(Vector2.zero, Vector2.up, mask, sides: false);
-		AddRaycaster(Vector2.zero, Vector2.down, mask, sides: true);
-		AddRaycaster(Vector2.zero, Vector2.left, mask, sides: false);
-		AddRaycaster(Vector2.zero, Vector2.right, mask, sides: false);
+		AddRaycaster(Vector2.zero, Vector2.up, mask, isGround: false);
+		AddRaycaster(Vector2.zero, Vector2.down, mask, isGround: true);
+		AddRaycaster(Vector2.zero, Vector2.left, mask, isGround: false);
+		AddRaycaster(Vector2.zero, Vector2.right, mask, isGround: false);
 
 		// Diagonal rays follow the four axis rays so that FixedUpdate can pair indices 2 and 3, 4
 		// and 5, 6 and 7.
-		AddRaycaster(Vector2.zero, new Vector2(1.0f, 1.0f), mask, sides: false);
-		AddRaycaster(Vector2.zero, new Vector2(-1.0f, -1.0f), mask, sides: false);
-		AddRaycaster(Vector2.zero, new Vector2(-1.0f, 1.0f), mask, sides: false);
-		AddRaycaster(Vector2.zero, new Vector2(1.0f, -1.0f), mask, sides: false);
+		AddRaycaster(Vector2.zero, new Vector2(1.0f, 1.0f), mask, isGround: false);
+		AddRaycaster(Vector2.zero, new Vector2(-1.0f, -1.0f), mask, isGround: false);
+		AddRaycaster(Vector2.zero, new Vector2(-1.0f, 1.0f), mask, isGround: false);
+		AddRaycaster(Vector2.zero, new Vector2(1.0f, -1.0f), mask, isGround: false);
 	}
 
 	protected override void Update() {

@@ -1,0 +1,48 @@
+using System;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Runtime.CompilerServices;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+// The engine's state is static, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the game afresh for each test, as a new run of the player would.</summary>
+public static class Play
+{
+	/// <summary>Clears the engine and every static of the game's scripts, then registers the build list.</summary>
+	public static void Fresh()
+	{
+		Host.Reset();
+		foreach (Type t in typeof(NewPlayer).Assembly.GetTypes())
+		{
+			if (t.IsGenericTypeDefinition || t.IsDefined(typeof(CompilerGeneratedAttribute), false)) continue;
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+			if (t.TypeInitializer == null) continue;
+			// Reruns the static initializers (reflection's Invoke won't call a type initializer).
+			var init = new DynamicMethod("init", null, Type.EmptyTypes, t.Module, true);
+			ILGenerator il = init.GetILGenerator();
+			il.Emit(OpCodes.Call, t.TypeInitializer);
+			il.Emit(OpCodes.Ret);
+			((Action)init.CreateDelegate(typeof(Action)))();
+		}
+		Scenes.Register();
+	}
+
+	/// <summary>No script threw and nothing logged an error.</summary>
+	public static void NoErrors() { Assert.Empty(Host.Errors); }
+
+	/// <summary>Boots straight into the first area and waits out the intro's hold on the player.</summary>
+	public static NewPlayer Area()
+	{
+		Fresh();
+		Host.Boot(Scenes.FirstArea);
+		Host.Seconds(2.2f);
+		return NewPlayer.p;
+	}
+
+	public static Vector3 Pos(Component c) { return c.transform.position; }
+}
