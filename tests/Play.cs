@@ -45,4 +45,14 @@ public static class Play
 	}
 
 	public static Vector3 Pos(Component c) { return c.transform.position; }
+
+	/// <summary>A box collider on a layer, as level geometry.</summary>
+	public static GameObject Box(string name, Vector2 position, Vector2 size, string layer)
+	{
+		GameObject g = Scenes.Make(name, null, typeof(BoxCollider2D));
+		g.layer = LayerMask.NameToLayer(layer);
+		g.transform.position = position;
+		g.GetComponent<BoxCollider2D>().size = size;
+		return g;
+	}
 }

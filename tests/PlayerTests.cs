@@ -34,3 +34,57 @@ public class PlayerTests
 		Play.NoErrors();
 	}
 }
+
+public class PlayerRuleTests
+{
+	[Fact]
+	public void WallsStopThePlayerAndPlatformsLetThemUpThrough()
+	{
+		NewPlayer p = Play.Area();
+		Play.Box("Wall", new Vector2(3, 1), new Vector2(1, 4), "Ground");
+		Host.Hold(KeyCode.RightArrow);
+		Host.Frames(60);
+		Host.Release(KeyCode.RightArrow);
+		Assert.Equal(2.1f, Play.Pos(p).x, 1);
+
+		Play.Box("Platform", new Vector2(0, 1.2f), new Vector2(3, 0.2f), "Platform");
+		p.Teleport(new Vector3(0, 0.9f, 0));
+		Host.Frames(5);
+		Host.Press(KeyCode.Z);
+		Host.Seconds(1);
+		Assert.Equal(2.2f, Play.Pos(p).y, 2);
+		Assert.True(p.OnGround());
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void AFallBelowTheScreenPutsThePlayerBackAboveIt()
+	{
+		NewPlayer p = Play.Area();
+		p.Teleport(new Vector3(-10, -31, 0));
+		Host.Frames(2);
+		// Five units above the active ScreenBox, which stands at the origin.
+		Assert.Equal(-10, Play.Pos(p).x);
+		Assert.InRange(Play.Pos(p).y, 4.9f, 5);
+	}
+
+	[Fact]
+	public void NoMoveWhileDisabledOrInDialogue()
+	{
+		NewPlayer p = Play.Area();
+		// The intro gives control back until its fade ends.
+		Host.Seconds(4);
+		p.disabled = true;
+		Host.Hold(KeyCode.RightArrow);
+		Host.Frames(30);
+		Assert.Equal(0, Play.Pos(p).x, 3);
+
+		p.disabled = false;
+		PlayerStats.inDialogue = true;
+		Host.Frames(30);
+		float x = Play.Pos(p).x;
+		Host.Frames(30);
+		Assert.Equal(x, Play.Pos(p).x, 3);
+		Assert.Equal("Stand", p.GetComponentInChildren<Spine.Unity.SkeletonAnimation>().AnimationName);
+	}
+}
