@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public class UIButton : MonoBehaviour
 {
-    private Button button;
+    private UnityEngine.UI.Button button;
     private Animator animator;
 
     [SerializeField]
@@ -15,7 +15,7 @@ public class UIButton : MonoBehaviour
     /// </summary>
     private void OnEnable()
     { 
-        button = GetComponent<Button>();
+        button = GetComponent<UnityEngine.UI.Button>();
         animator = GetComponent<Animator>();
         GetComponent<Text>().color = startColor;
     }

@@ -35,6 +35,14 @@ public static class Play
 	/// <summary>No script threw and nothing logged an error.</summary>
 	public static void NoErrors() { Assert.Empty(Host.Errors); }
 
+	/// <summary>Boots into the menu; it takes no move in its first quarter second.</summary>
+	public static void Menu()
+	{
+		Fresh();
+		Host.Boot();
+		Host.Seconds(0.3f);
+	}
+
 	/// <summary>Boots straight into the first area and waits out the intro's hold on the player.</summary>
 	public static NewPlayer Area()
 	{
@@ -45,6 +53,19 @@ public static class Play
 	}
 
 	public static Vector3 Pos(Component c) { return c.transform.position; }
+
+	/// <summary>Reads a field the scripts keep to themselves.</summary>
+	public static T Field<T>(object target, string name)
+	{
+		for (Type t = target.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (f != null) return (T)f.GetValue(target);
+		}
+		throw new ArgumentException(name);
+	}
+
+	public static string Scene() { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; }
 
 	/// <summary>A box collider on a layer, as level geometry.</summary>
 	public static GameObject Box(string name, Vector2 position, Vector2 size, string layer)
