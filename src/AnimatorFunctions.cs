@@ -65,7 +65,7 @@ public class AnimatorFunctions : MonoBehaviour
 	public void StopAllSounds()
 	{
 		// Passes a null clip for each key built by ClipName.
-		for (int i = 0; i < 5; i++)
+		for (int i = 1; i <= 5; i++)
 			AudioPool.PlayLoop(null, ClipName(i), 1, 0, 0, false, 1, false, 0, true);
 	}
 	/// <summary>
