@@ -9,6 +9,20 @@ using Xunit;
 // The engine's state is static, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+/// <summary>Runs a check in each frame's Update, where the scripts read their input.</summary>
+public class Probe : MonoBehaviour
+{
+	public Action each;
+	void Update() { if (each != null) each(); }
+
+	public static Probe Each(Action each)
+	{
+		Probe p = Scenes.Make("Probe", null, typeof(Probe)).GetComponent<Probe>();
+		p.each = each;
+		return p;
+	}
+}
+
 /// <summary>Starts the game afresh for each test, as a new run of the player would.</summary>
 public static class Play
 {
