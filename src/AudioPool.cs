@@ -16,6 +16,7 @@ public class AudioPool : MonoBehaviour
     {
         public AudioSource source;
         public float startVol, endVol, start, duration;
+        public bool faded;
     }
 
     private Dictionary<string, Loop> loops = new Dictionary<string, Loop>();
@@ -77,6 +78,7 @@ public class AudioPool : MonoBehaviour
         l.endVol = endVol;
         l.start = Time.time;
         l.duration = transitionTime;
+        l.faded = false;
         ap.Fade(key, l);
     }
 
@@ -113,11 +115,16 @@ public class AudioPool : MonoBehaviour
 
     void Fade(string key, Loop l)
     {
-        float t = l.duration > 0 ? (Time.time - l.start) / l.duration : 1;
-        l.source.volume = Mathf.Lerp(l.startVol, l.endVol, t);
-        if (t >= 1 && l.endVol <= 0)
+        // Once the fade is done the volume is left alone, so others may change it.
+        if (!l.faded)
         {
-            l.source.Stop();
+            float t = l.duration > 0 ? (Time.time - l.start) / l.duration : 1;
+            l.source.volume = Mathf.Lerp(l.startVol, l.endVol, t);
+            l.faded = t >= 1;
+            if (l.faded && l.endVol <= 0)
+            {
+                l.source.Stop();
+            }
         }
         if (!l.source.isPlaying)
         {

@@ -47,7 +47,7 @@ public static class Play
 	}
 
 	/// <summary>No script threw and nothing logged an error.</summary>
-	public static void NoErrors() { Assert.Empty(Host.Errors); }
+	public static void NoErrors() { Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors.GetRange(0, Math.Min(3, Host.Errors.Count)))); }
 
 	/// <summary>Boots into the menu; it takes no move in its first quarter second.</summary>
 	public static void Menu()
