@@ -28,7 +28,7 @@ public class ComaCard : MonoBehaviour {
             return;
 
         // Matching is by exact position equality, so a target moved even slightly is not found.
-        GameObject[] arr = (GameObject[])FindObjectsOfType(System.Type.GetType(targetType));
+        Component[] arr = System.Array.ConvertAll(FindObjectsOfType(System.Type.GetType(targetType)), o => (Component)o);
 
         for(int i = 0; i < arr.Length; i++)
         {

@@ -320,11 +320,11 @@ public class PlayerStats : MonoBehaviour {
 
         for (int j = 0; j < strings.Length; j++) {
 
-            // For "!7", Split('/') gives "!7", which fails to parse and leaves id at 0.
+            // An owned card is saved as "!7"; the mark is dropped before the id is parsed.
             string[] foundCards = strings[j].Split('/');
 
             int id = 0;
-            id = Int32.TryParse(foundCards[0], out id) ? id : 0;
+            id = Int32.TryParse(foundCards[0].TrimStart('!'), out id) ? id : 0;
 
             // strings[j][0] throws on an empty piece.
             if (strings[j][0] == '!') {
