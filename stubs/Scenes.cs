@@ -81,7 +81,7 @@ namespace UnityEngine.SceneManagement
 
 		internal static void Load(SceneData s, LoadSceneMode mode)
 		{
-			if (s.build == null) throw new ArgumentException("Scene '" + s.name + "' is not in the build list");
+			if (s.build == null) { Debug.LogError("Scene '" + s.name + "' couldn't be loaded: it is not in the build list"); return; }
 			if (mode == LoadSceneMode.Single)
 			{
 				foreach (GameObject g in Engine.gameObjects.ToList())
