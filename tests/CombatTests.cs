@@ -1,0 +1,142 @@
+using System.Linq;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+public class CombatTests
+{
+	static AudioClip Clip(string name) { return AudioClip.Create(name, 44100, 1, 44100, false); }
+
+	/// <summary>A breakable standing on the ground, with break parts as children.</summary>
+	public static T Breakable<T>(string name, Vector2 at, int health, int parts = 0) where T : Breakable
+	{
+		GameObject g = new GameObject(name);
+		g.SetActive(false);
+		g.AddComponent<SpriteRenderer>();
+		T b = g.AddComponent<T>();
+		g.transform.position = at;
+		b.mask = 1 << LayerMask.NameToLayer("Ground");
+		b.maxHealth = health;
+		Scenes.Set(b, "hitSounds", new System.Collections.Generic.List<AudioClip> { Clip("hit") });
+		Scenes.Set(b, "deathSound", Clip("death"));
+		for (int i = 0; i < parts; i++)
+		{
+			GameObject part = Scenes.Make("Part", g, typeof(PhysicsBase));
+			part.transform.localPosition = new Vector3(i - 0.5f, 0.3f, 0);
+			part.GetComponent<BoxCollider2D>().size = new Vector2(0.3f, 0.3f);
+		}
+		g.SetActive(true);
+		return b;
+	}
+
+	static bool Sounding(string clip) { return AudioPool.ap.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip); }
+
+	static NewPlayer Swordsman()
+	{
+		NewPlayer p = Play.Area();
+		Host.Seconds(1);
+		p.hasSword = true;
+		return p;
+	}
+
+	[Fact]
+	public void J04_TheSwordHitsKnocksBackAndBreaksABox()
+	{
+		NewPlayer p = Swordsman();
+		WoodenBox box = Breakable<WoodenBox>("Crate", new Vector2(1.5f, 0.5f), 3, 2);
+		Sprite[] states = { new Sprite("cracked", 1, 1), new Sprite("scratched", 1, 1) };
+		Scenes.Set(box, "states", states.ToList());
+		Host.Frames(2);
+
+		Host.Press(KeyCode.X);
+		Assert.True(p.swingBox.gameObject.activeSelf);
+		Assert.Equal(LayerMask.NameToLayer("Swing"), p.swingBox.gameObject.layer);
+		Host.Frames(2);
+		Assert.True(p.swingBox.position.x > Play.Pos(p).x);
+		Assert.Equal(2, box.health);
+		Assert.Same(states[1], box.GetComponent<SpriteRenderer>().sprite);
+		Assert.True(Sounding("hit"));
+		Host.Seconds(0.2f);
+		Assert.False(p.swingBox.gameObject.activeSelf);
+		Assert.True(Play.Pos(box).x > 1.55f);
+
+		box.transform.position = new Vector3(1.5f, 0.5f, 0);
+		box.Teleport(box.transform.position);
+		Host.Press(KeyCode.X);
+		Host.Frames(2);
+		Assert.Equal(2, box.health);
+
+		Host.Seconds(1);
+		Host.Press(KeyCode.X);
+		Host.Seconds(1.2f);
+		Assert.Equal(1, box.health);
+		Assert.Same(states[0], box.GetComponent<SpriteRenderer>().sprite);
+
+		box.Teleport(new Vector3(1.5f, 0.5f, 0));
+		Host.Frames(1);
+		Host.Press(KeyCode.X);
+		Host.Frames(2);
+		Assert.Equal(0, box.health);
+		Assert.True(Sounding("death"));
+		Assert.False(box.GetComponent<SpriteRenderer>().enabled);
+		Assert.False(box.GetComponent<BoxCollider2D>().enabled);
+		PhysicsBase[] parts = box.GetComponentsInChildren<PhysicsBase>().Where(b => b != box).ToArray();
+		Assert.Equal(2, parts.Length);
+		Host.Frames(3);
+		Assert.All(parts, part => Assert.NotEqual(Vector2.zero, part.velocity));
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void AnUpSwingNeedsUpHeldWhileStandingStill()
+	{
+		NewPlayer p = Swordsman();
+		Host.Hold(KeyCode.UpArrow);
+		Host.Press(KeyCode.X);
+		Assert.Equal(1.3f, p.swingBox.localScale.y, 3);
+		Host.Seconds(0.3f);
+		Host.Hold(KeyCode.RightArrow);
+		Host.Frames(2);
+		Host.Press(KeyCode.X);
+		Assert.Equal(1.3f, p.swingBox.localScale.x, 3);
+		Assert.Equal(1, p.swingBox.localScale.y, 3);
+	}
+
+	[Fact]
+	public void BreakingACageFreesTheBird()
+	{
+		Swordsman();
+		Bird bird = ItemTests.MakeBird(new Vector3(6, 2, 0));
+		Breakable<Cage>("Cage", new Vector2(1.5f, 0.5f), 1);
+		Host.Frames(2);
+		Host.Press(KeyCode.X);
+		Host.Frames(2);
+		Assert.True(PlayerStats.Instance.GetItem("bird"));
+		Assert.True(bird.free);
+	}
+
+	[Fact]
+	public void AKnockableWobblesThenBreaksOnASecondEntryWithinTwoSeconds()
+	{
+		NewPlayer p = Swordsman();
+		GameObject vase = Scenes.Make("Vase", null, typeof(Animator), typeof(Knockable));
+		vase.transform.position = new Vector3(3, 1, 0);
+		Scenes.Set(vase.GetComponent<Knockable>(), "range", 1f);
+		Animator anim = vase.GetComponent<Animator>();
+		Host.Frames(1);
+		p.Teleport(new Vector3(2.5f, 0.9f, 0));
+		Host.Frames(3);
+		Assert.True(anim.GetBool("KnockRight"));
+		p.Teleport(new Vector3(0, 0.9f, 0));
+		Host.Seconds(2.5f);
+		p.Teleport(new Vector3(3.5f, 0.9f, 0));
+		Host.Frames(3);
+		Assert.True(anim.GetBool("KnockLeft"));
+		Assert.False(anim.GetBool("BreakLeft"));
+		p.Teleport(new Vector3(0, 0.9f, 0));
+		Host.Frames(3);
+		p.Teleport(new Vector3(3.5f, 0.9f, 0));
+		Host.Frames(3);
+		Assert.True(anim.GetBool("BreakLeft"));
+	}
+}
