@@ -140,3 +140,98 @@ public class CombatTests
 		Assert.True(anim.GetBool("BreakLeft"));
 	}
 }
+
+public class EnemyTests
+{
+	static T Enemy<T>(Vector2 at) where T : EnemyBase
+	{
+		T e = CombatTests.Breakable<T>("Enemy", at, 2);
+		e.gameObject.layer = LayerMask.NameToLayer("Enemy");
+		Scenes.Make("Eye", e.gameObject).layer = e.gameObject.layer;
+		e.gameObject.AddComponent<Animator>();
+		e.maxSpeed = 8;
+		e.attackHitSound = AudioClip.Create("bite", 44100, 1, 44100, false);
+		return e;
+	}
+
+	[Fact]
+	public void J05_AnEnemyLeapsAtThePlayerKnocksThemBackAndBreaksToDefault()
+	{
+		NewPlayer p = Play.Area();
+		Host.Seconds(1);
+		EnemyBase e = Enemy<EnemyBase>(new Vector2(4, 0.5f));
+		var bloom = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.BloomOptimized>();
+		float calm = bloom.intensity;
+		Host.Frames(6);
+		Assert.True(e.isAttacking);
+		float hitAt = -1, bloomPeak = calm;
+		for (int i = 0; i < 120 && hitAt < 0; i++)
+		{
+			Host.Frames(1);
+			if (p.velocity.x < -0.05f) hitAt = Time.time;
+		}
+		Assert.True(hitAt > 0);
+		Assert.Equal(2, AudioPool.ap.GetComponentsInChildren<AudioSource>().Count(s => s.isPlaying));
+		for (int i = 0; i < 10; i++)
+		{
+			Host.Frames(1);
+			bloomPeak = Mathf.Max(bloomPeak, bloom.intensity);
+		}
+		Assert.True(bloomPeak > calm);
+		Assert.Equal(calm, bloom.intensity);
+		Assert.InRange(Play.Field<float>(p, "iTimer"), hitAt - 0.05f, hitAt);
+
+		p.hasSword = true;
+		for (int i = 0; i < 2; i++)
+		{
+			p.Teleport(new Vector3(Play.Pos(e).x - 1.5f, 0.9f, 0));
+			Host.Seconds(1.1f);
+			Host.Press(KeyCode.X);
+			Host.Frames(3);
+		}
+		Assert.Equal(0, e.health);
+		Assert.Equal(0, e.gameObject.layer);
+		Assert.Equal(0, e.transform.Find("Eye").gameObject.layer);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void AnEnemyPacesItsLedgeWithoutFallingOff()
+	{
+		Play.Area();
+		Play.Box("Ledge", new Vector2(10, 1.5f), new Vector2(4, 1), "Ground");
+		EnemyBase e = Enemy<EnemyBase>(new Vector2(10, 2.5f));
+		float low = 99, high = -99;
+		for (int i = 0; i < 600; i++)
+		{
+			Host.Frames(1);
+			low = Mathf.Min(low, Play.Pos(e).x);
+			high = Mathf.Max(high, Play.Pos(e).x);
+		}
+		Assert.True(high - low > 1);
+		Assert.InRange(low, 8, 12);
+		Assert.InRange(high, 8, 12);
+		Assert.Equal(2.5f, Play.Pos(e).y, 1);
+	}
+
+	[Fact]
+	public void WithAChargeParameterTheAnimatorAimsTheAttack()
+	{
+		NewPlayer p = Play.Area();
+		Spider s = Enemy<Spider>(new Vector2(4, 0.5f));
+		Animator anim = s.GetComponent<Animator>();
+		anim.parameters = new[] { new AnimatorControllerParameter { name = "Charge", type = AnimatorControllerParameterType.Trigger } };
+		for (int i = 0; i < 900 && !s.isAttacking; i++)
+		{
+			p.Teleport(new Vector3(Play.Pos(s).x - 2, 0.9f, 0));
+			Host.Frames(1);
+		}
+		Assert.True(anim.GetBool("Charge"));
+		Host.Seconds(0.5f);
+		Assert.False(anim.GetBool("Jumping"));
+		Host.AnimationEvent(s.gameObject, "StartAttack");
+		Host.Frames(3);
+		Assert.True(anim.GetBool("Jumping"));
+		Assert.True(s.velocity.x < 0);
+	}
+}

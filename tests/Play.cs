@@ -30,6 +30,7 @@ public static class Play
 	public static void Fresh()
 	{
 		Host.Reset();
+		UnityEngine.Random.InitState(7);
 		foreach (Type t in typeof(NewPlayer).Assembly.GetTypes())
 		{
 			if (t.IsGenericTypeDefinition || t.IsDefined(typeof(CompilerGeneratedAttribute), false)) continue;
