@@ -24,6 +24,7 @@ public class MegaDoorButton : Trigger {
 
         refresh = TriggerRefresh.Persistent;
         isVisual = true;
+        defaultPlatformPos = platform.position;
 
         base.Start();
     }
@@ -86,8 +87,8 @@ public class MegaDoorButton : Trigger {
     }
 
     /// <summary>
-    /// defaultPlatformPos is read while moving and resetting, so it must already be set before this
-    /// runs.
+    /// Lowers the platform 10 units below the place Start recorded; the next screen change puts it
+    /// back.
     /// </summary>
     void DropPlatform() {
         movingPlatform = true;

@@ -82,6 +82,34 @@ public static class Play
 
 	public static string Scene() { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; }
 
+	/// <summary>A second ScreenBox right of the first, with its own layer and ground.</summary>
+	public static ScreenBox SecondScreen()
+	{
+		GameObject screen = Scenes.Make("Screen 2", GameObject.Find(Scenes.FirstArea), typeof(ScreenBox));
+		ScreenBox box = screen.GetComponent<ScreenBox>();
+		box.center = new Vector2(40, 3);
+		box.width = 40;
+		box.height = 20;
+		GameObject ground = Scenes.Make("Ground 2", Scenes.Make("Layer 2", screen), typeof(BoxCollider2D));
+		ground.layer = LayerMask.NameToLayer("Ground");
+		ground.transform.position = new Vector3(40, -0.5f, 0);
+		ground.GetComponent<BoxCollider2D>().size = new Vector2(40, 1);
+		Host.Frames(1);
+		return box;
+	}
+
+	/// <summary>A component's GameObject under the first screen's layer, where level props stand.</summary>
+	public static T Prop<T>(string name, Vector2 at, params Type[] more) where T : Component
+	{
+		GameObject g = new GameObject(name);
+		g.SetActive(false);
+		g.transform.SetParent(GameObject.Find("Layer").transform, false);
+		g.transform.position = at;
+		foreach (Type t in more) g.AddComponent(t);
+		T c = g.AddComponent<T>();
+		return c;
+	}
+
 	/// <summary>A box collider on a layer, as level geometry.</summary>
 	public static GameObject Box(string name, Vector2 position, Vector2 size, string layer)
 	{
