@@ -30,6 +30,7 @@ public static class Play
 	public static void Fresh()
 	{
 		Host.Reset();
+		Scenes.Extra = null;
 		UnityEngine.Random.InitState(7);
 		foreach (Type t in typeof(NewPlayer).Assembly.GetTypes())
 		{

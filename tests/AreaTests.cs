@@ -1,0 +1,124 @@
+using System.Linq;
+using StandIn;
+using UnityEngine;
+using UnityEngine.Audio;
+using Xunit;
+
+public class AreaTests
+{
+	static T Add<T>(GameObject parent, string name, Vector2 at) where T : Component
+	{
+		GameObject g = Scenes.Make(name, parent);
+		g.transform.position = at;
+		return g.AddComponent<T>();
+	}
+
+	static Transition Link(GameObject root, float x, string to, Vector2 coords)
+	{
+		Transition t = Add<Transition>(root.transform.Find("Screen/Layer").gameObject, "To " + to, new Vector2(x, 1));
+		Scenes.Set(t, "TransitionToScene", to);
+		Scenes.Set(t, "TransitionToCoords", coords);
+		Scenes.Set(t, "triggerRange", 1f);
+		Scenes.Set(t, "fadeOutDuration", 0.5f);
+		Scenes.Set(t, "fadeInDuration", 0.5f);
+		return t;
+	}
+
+	/// <summary>Area1 and Area2 linked both ways; Area3 linked from nowhere.</summary>
+	static void TwoAreas()
+	{
+		Play.Fresh();
+		Scenes.Extra = (name, root) =>
+		{
+			Scenes.Make("Vignette", Scenes.Make("Canvas", root.transform.Find("Main Camera").gameObject));
+			if (name == Scenes.FirstArea) Link(root, 10, "Area2", new Vector2(-5, 0.9f));
+			if (name == "Area2")
+			{
+				Link(root, -10, Scenes.FirstArea, new Vector2(5, 0.9f));
+				Scenes.Set(root.AddComponent<SceneHandler>(), "snapshotName", "Area2");
+			}
+		};
+		Host.RegisterScene("Area2", () => Scenes.BuildArea("Area2", false));
+		Host.RegisterScene("Area3", () => Scenes.BuildArea("Area3", false));
+		Host.Boot(Scenes.FirstArea);
+		AudioPool.ap.master = new AudioMixer(Scenes.FirstArea, "Area2");
+		// Past the intro, which gives control back until its fade ends.
+		Host.Seconds(6.5f);
+	}
+
+	[Fact]
+	public void J09_WalkingIntoATransitionFadesToTheNeighbourArea()
+	{
+		TwoAreas();
+		NewPlayer p = NewPlayer.p;
+		Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName("Area2").isLoaded);
+		Assert.Null(GameObject.Find("Area2"));
+		CameraMovement first = CameraMovement.c;
+		GameObject area1 = GameObject.Find(Scenes.FirstArea);
+		Assert.Equal(FadeLoader.fl.canvas, GameObject.Find("Vignette").transform.parent);
+		AudioOneShot once = Add<AudioOneShot>(GameObject.Find("Layer"), "Chirp", new Vector2(5, 1));
+		Scenes.Set(once, "triggerRange", 1.5f);
+		p.Teleport(new Vector3(5, 0.9f, 0));
+		Host.Frames(2);
+		Assert.False(once.gameObject.activeSelf);
+
+		p.Teleport(new Vector3(9.5f, 0.9f, 0));
+		Host.Frames(1);
+		Assert.True(p.disabled);
+		Host.Seconds(0.25f);
+		Assert.InRange(FadeLoader.fl.fader.color.a, 0.3f, 0.7f);
+		Host.Seconds(1.5f);
+		Assert.Equal("Area2", FadeLoader.activeScene);
+		Assert.False(p.disabled);
+		Assert.Equal(-5, Play.Pos(p).x, 1);
+		Assert.False(area1.activeSelf);
+		Assert.True(GameObject.Find("Area2"));
+		Assert.NotSame(first, CameraMovement.c);
+		Assert.Same(Camera.main.GetComponent<CameraMovement>(), CameraMovement.c);
+		Assert.Equal(first.transform.Find("Canvas"), area1.GetComponentsInChildren<Transform>(true).First(t => t.name == "Vignette").parent);
+		Assert.True(once.gameObject.activeSelf);
+		Assert.Equal(0, FadeLoader.fl.fader.color.a);
+		Assert.Equal("Area2", AudioPool.ap.master.current.name);
+
+		p.Teleport(new Vector3(-9.5f, 0.9f, 0));
+		Host.Seconds(2);
+		Assert.Equal(Scenes.FirstArea, FadeLoader.activeScene);
+		Assert.True(area1.activeSelf);
+		Assert.Same(first, CameraMovement.c);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void HardLoadReachesAnUnlinkedAreaAndDropsTheOldNeighbours()
+	{
+		TwoAreas();
+		GameObject area1 = GameObject.Find(Scenes.FirstArea);
+		FadeLoader.HardLoad("Area3", new Vector2(2, 0.9f), 0.2f, 0.2f);
+		Host.Seconds(2);
+		Assert.Equal("Area3", FadeLoader.activeScene);
+		Assert.True(GameObject.Find("Area3"));
+		Assert.True(area1 == null);
+		Assert.Equal(2, Play.Pos(NewPlayer.p).x, 1);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void RestartAllClearsTheStaticsAndBootsAgain()
+	{
+		TwoAreas();
+		MindDoor.openedDoors = "deb";
+		PlayerStats.inDialogue = true;
+		FadeLoader.RestartAll();
+		Host.Frames(1);
+		Assert.Equal(Scenes.Menu, Play.Scene());
+		Assert.Equal("", MindDoor.openedDoors);
+		Assert.False(PlayerStats.inDialogue);
+		Assert.Null(GameObject.Find("Player"));
+		Host.Seconds(0.3f);
+		Host.Press(KeyCode.Space);
+		Host.Seconds(3);
+		Assert.Equal(Scenes.FirstArea, FadeLoader.activeScene);
+		Assert.True(NewPlayer.p);
+		Play.NoErrors();
+	}
+}
