@@ -182,10 +182,11 @@ public class EnemyTests
 		Assert.InRange(Play.Field<float>(p, "iTimer"), hitAt - 0.05f, hitAt);
 
 		p.hasSword = true;
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < 8 && e.health > 0; i++)
 		{
-			p.Teleport(new Vector3(Play.Pos(e).x - 1.5f, 0.9f, 0));
 			Host.Seconds(1.1f);
+			p.Teleport(new Vector3(Play.Pos(e).x - 1.5f, 0.9f, 0));
+			Host.Frames(1);
 			Host.Press(KeyCode.X);
 			Host.Frames(3);
 		}

@@ -59,12 +59,15 @@ public static class Play
 		Host.Seconds(0.3f);
 	}
 
-	/// <summary>Boots straight into the first area and waits out the intro's hold on the player.</summary>
+	/// <summary>
+	/// Boots straight into the first area and waits out the intro, which holds the player and then
+	/// gives control back until its fade ends.
+	/// </summary>
 	public static NewPlayer Area()
 	{
 		Fresh();
 		Host.Boot(Scenes.FirstArea);
-		Host.Seconds(2.2f);
+		Host.Seconds(6.2f);
 		return NewPlayer.p;
 	}
 

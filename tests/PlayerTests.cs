@@ -72,8 +72,6 @@ public class PlayerRuleTests
 	public void NoMoveWhileDisabledOrInDialogue()
 	{
 		NewPlayer p = Play.Area();
-		// The intro gives control back until its fade ends.
-		Host.Seconds(4);
 		p.disabled = true;
 		Host.Hold(KeyCode.RightArrow);
 		Host.Frames(30);
