@@ -1,0 +1,149 @@
+using System.Linq;
+using Spine.Unity;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+public class SurfaceTests
+{
+	static bool Sounding(string clip) { return AudioPool.ap.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip); }
+
+	[Fact]
+	public void J19_StepsSoundAndRaiseDustFromTheSurfacesPreset()
+	{
+		NewPlayer p = Play.Area();
+		StepperLibrary.StepperObject preset = StepperLibrary.sl.stepperPresets[0];
+		Transform emitter = p.transform.Find("Ground Emitter");
+		BoneFollower follower = emitter.GetComponent<BoneFollower>();
+		Assert.Same(p.transform.Find("Spine GameObject (PeteSkeleton)").GetComponent<SkeletonRenderer>(), follower.skeletonRenderer);
+		Assert.Equal("Base", follower.boneName);
+		Assert.False(follower.followBoneRotation);
+		Assert.Same(emitter.GetComponent<ParticleSystem>(), preset.stepEmitter);
+		Assert.Same(emitter.Find("Step Poof Emitter").GetComponent<ParticleSystem>(), preset.poofEmitter);
+		Assert.Same(GameObject.Find("Ground").GetComponent<Stepper>(), p.step);
+
+		SkeletonAnimation spine = p.GetComponentInChildren<SkeletonAnimation>();
+		spine.state.FireEvent("Footstep");
+		Assert.True(Sounding("step"));
+		Assert.InRange(preset.stepEmitter.particleCount, 5, 7);
+		Assert.InRange(preset.poofEmitter.particleCount, 1, 2);
+		spine.state.FireEvent("Jump");
+		Assert.True(Sounding("blank"));
+		spine.state.FireEvent("Land");
+		Assert.Equal(3, AudioPool.ap.GetComponentsInChildren<AudioSource>().Count(s => s.isPlaying && s.clip.name == "step"));
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void ASlipperySurfaceFreesThePlayerPlaysTheSlideAndLaunchesAtItsJumpPoint()
+	{
+		NewPlayer p = Play.Area();
+		StepperLibrary.sl.stepperPresets[0].slideSound = AudioClip.Create("slide", 44100, 1, 44100, false);
+		GameObject ice = Play.Box("Ice", new Vector2(10, 0.25f), new Vector2(10, 0.5f), "Ground");
+		Stepper slide = ice.AddComponent<Stepper>();
+		slide.slippery = true;
+		slide.jumpPoint = Scenes.Make("Lip", null).transform;
+		slide.jumpPoint.position = new Vector3(13, 1.4f, 0);
+		p.Teleport(new Vector3(6, 1.4f, 0));
+		Host.Frames(5);
+		Assert.Same(slide, p.step);
+		Assert.Contains("Set to free", Host.Log);
+		Assert.Equal(0, p.friction);
+		Assert.True(Sounding("slide"));
+		// Input doesn't steer on ice; the player arrives with speed and slides to the lip.
+		p.velocity = new Vector2(0.1f, 0);
+		for (int i = 0; i < 120 && !p.jumping; i++) Host.Frames(1);
+		Assert.True(p.jumping);
+		Assert.True(p.velocity.y > 0);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void ABouncePadThrowsThePlayerUpAndSquashesBack()
+	{
+		NewPlayer p = Play.Area();
+		GameObject pad = Play.Box("Pad", new Vector2(10, 0.25f), new Vector2(2, 0.5f), "Ground");
+		pad.SetActive(false);
+		pad.AddComponent<Stepper>();
+		Transform img = Scenes.Make("Pad Art", pad).transform;
+		ButtBouncer bouncer = pad.AddComponent<ButtBouncer>();
+		Scenes.Set(bouncer, "img", img);
+		pad.SetActive(true);
+		Host.Frames(2);
+		p.Teleport(new Vector3(10, 3, 0));
+		float top = 0;
+		for (int i = 0; i < 90; i++)
+		{
+			Host.Frames(1);
+			if (Play.Pos(p).y > 1.5f) top = Mathf.Max(top, Play.Pos(p).y);
+		}
+		Assert.True(top > 4);
+		Assert.NotEqual(Vector3.one, img.localScale);
+		p.Teleport(new Vector3(-5, 0.9f, 0));
+		Host.Seconds(10);
+		Assert.Equal(Vector3.one, img.localScale);
+
+		Scenes.Set(bouncer, "requireJump", true);
+		p.Teleport(new Vector3(10, 3, 0));
+		Host.Seconds(2);
+		Assert.Equal(0.5f + 0.9f, Play.Pos(p).y, 1);
+	}
+
+	[Fact]
+	public void SquishersRollingFattiesAndTestBoxesMoveByTheirOwnRules()
+	{
+		NewPlayer p = Play.Area();
+		GameObject body = Scenes.Make("Squishy", null);
+		body.SetActive(false);
+		body.transform.position = new Vector3(-8, 0.6f, 0);
+		TestBox box = body.AddComponent<TestBox>();
+		box.mask = 1 << LayerMask.NameToLayer("Ground");
+		box.maxSpeed = 5;
+		box.maxFall = 15;
+		body.AddComponent<SpriteRenderer>();
+		Transform art = Scenes.Make("Art", body).transform;
+		Squisher squish = body.AddComponent<Squisher>();
+		Scenes.Set(squish, "squishObject", art);
+		Scenes.Set(squish, "pb", box);
+		body.SetActive(true);
+		Play.Box("Block", new Vector2(-5.5f, 2), new Vector2(1, 4), "Ground");
+		Host.Seconds(0.5f);
+		float x = Play.Pos(box).x, widest = 1;
+		Host.SetAxis("Horizontal2", 1);
+		for (int i = 0; i < 120; i++)
+		{
+			Host.Frames(1);
+			widest = Mathf.Max(widest, art.localScale.x);
+		}
+		Assert.True(Play.Pos(box).x > x + 0.3f);
+		Assert.True(widest > 1.3f);
+		Host.SetAxis("Horizontal2", 0);
+		Host.Seconds(3);
+		Assert.Equal(1, art.localScale.x, 2);
+		Host.SetAxis("Jump", 1);
+		Host.Frames(5);
+		Assert.True(box.velocity.y > 0);
+		Host.SetAxis("Jump", 0);
+		Host.SetAxis("Vertical2", -1);
+		Host.Frames(1);
+		Assert.Equal(0, box.friction);
+		Assert.Equal(Color.blue, body.GetComponent<SpriteRenderer>().color);
+
+		GameObject fat = Scenes.Make("Rollable", null);
+		fat.SetActive(false);
+		fat.transform.position = new Vector3(3, 0.5f, 0);
+		Transform fatArt = Scenes.Make("Art", fat).transform;
+		RollableFatty roll = fat.AddComponent<RollableFatty>();
+		roll.mask = (1 << LayerMask.NameToLayer("Ground")) | (1 << LayerMask.NameToLayer("Player"));
+		roll.maxSpeed = 5;
+		fat.SetActive(true);
+		Play.Box("Wall", new Vector2(4.2f, 2), new Vector2(1, 4), "Ground");
+		p.Teleport(new Vector3(0, 0.9f, 0));
+		Host.Hold(KeyCode.RightArrow);
+		for (int i = 0; i < 120 && !p.outOfControl; i++) Host.Frames(1);
+		Host.Release(KeyCode.RightArrow);
+		Assert.True(p.outOfControl);
+		Assert.NotEqual(0, fatArt.localEulerAngles.z);
+		Play.NoErrors();
+	}
+}
