@@ -40,17 +40,13 @@ public class CameraTests
 	public void AnOffsetBoxFollowsThePlayerAndForegroundIsWrappedAndScaled()
 	{
 		NewPlayer p = Play.Area();
-		GameObject screen = Scenes.Make("Screen 2", GameObject.Find(Scenes.FirstArea));
-		screen.SetActive(false);
-		ScreenBox box = screen.AddComponent<ScreenBox>();
-		box.center = new Vector2(40, 3);
-		box.width = 40;
-		box.height = 20;
-		box.playerOffset = new Vector2(0, 2);
-		GameObject bush = Scenes.Make("Bush", screen);
-		bush.transform.position = new Vector3(40, 0, -6);
-		screen.SetActive(true);
-		Host.Frames(1);
+		GameObject bush = null;
+		Play.SecondScreen(box =>
+		{
+			box.playerOffset = new Vector2(0, 2);
+			bush = Scenes.Make("Bush", box.gameObject);
+			bush.transform.position = new Vector3(40, 0, -6);
+		});
 		Transform container = bush.transform.parent;
 		Assert.Equal("ProceduralForegroundContainer", container.name);
 		Assert.Equal(1 + 0.2f * (40 - 160f / 9) / 40 * 1.1f, container.localScale.x, 3);
@@ -92,15 +88,8 @@ public class CameraTests
 	public void AFrameActivatorHoldsAnotherBoxsCollidersOn()
 	{
 		Play.Area();
-		GameObject screen = Scenes.Make("Screen 2", GameObject.Find(Scenes.FirstArea));
-		screen.SetActive(false);
-		ScreenBox second = screen.AddComponent<ScreenBox>();
-		second.center = new Vector2(40, 3);
-		second.width = 40;
-		second.height = 20;
-		GameObject wall = Scenes.Make("Wall", screen, typeof(BoxCollider2D));
-		screen.SetActive(true);
-		Host.Frames(1);
+		GameObject wall = null;
+		ScreenBox second = Play.SecondScreen(box => wall = Scenes.Make("Wall", box.gameObject, typeof(BoxCollider2D)));
 		Assert.False(wall.activeSelf);
 		GameObject fatty = Scenes.Make("Fatty", null);
 		fatty.SetActive(false);

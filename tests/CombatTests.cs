@@ -124,19 +124,14 @@ public class CombatTests
 		Scenes.Set(vase.GetComponent<Knockable>(), "range", 1f);
 		Animator anim = vase.GetComponent<Animator>();
 		Host.Frames(1);
-		p.Teleport(new Vector3(2.5f, 0.9f, 0));
-		Host.Frames(3);
+		Play.Visit(p, 2.5f, 3);
 		Assert.True(anim.GetBool("KnockRight"));
-		p.Teleport(new Vector3(0, 0.9f, 0));
-		Host.Seconds(2.5f);
-		p.Teleport(new Vector3(3.5f, 0.9f, 0));
-		Host.Frames(3);
+		Play.Visit(p, 0, 150);
+		Play.Visit(p, 3.5f, 3);
 		Assert.True(anim.GetBool("KnockLeft"));
 		Assert.False(anim.GetBool("BreakLeft"));
-		p.Teleport(new Vector3(0, 0.9f, 0));
-		Host.Frames(3);
-		p.Teleport(new Vector3(3.5f, 0.9f, 0));
-		Host.Frames(3);
+		Play.Visit(p, 0, 3);
+		Play.Visit(p, 3.5f, 3);
 		Assert.True(anim.GetBool("BreakLeft"));
 	}
 }

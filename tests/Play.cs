@@ -87,10 +87,11 @@ public static class Play
 	public static string Scene() { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; }
 
 	/// <summary>A second ScreenBox right of the first, with its own layer and ground.</summary>
-	public static ScreenBox SecondScreen()
+	public static ScreenBox SecondScreen(Action<ScreenBox> setup = null)
 	{
-		GameObject screen = Scenes.Make("Screen 2", GameObject.Find(Scenes.FirstArea), typeof(ScreenBox));
-		ScreenBox box = screen.GetComponent<ScreenBox>();
+		GameObject screen = Scenes.Make("Screen 2", GameObject.Find(Scenes.FirstArea));
+		screen.SetActive(false);
+		ScreenBox box = screen.AddComponent<ScreenBox>();
 		box.center = new Vector2(40, 3);
 		box.width = 40;
 		box.height = 20;
@@ -98,8 +99,17 @@ public static class Play
 		ground.layer = LayerMask.NameToLayer("Ground");
 		ground.transform.position = new Vector3(40, -0.5f, 0);
 		ground.GetComponent<BoxCollider2D>().size = new Vector2(40, 1);
+		if (setup != null) setup(box);
+		screen.SetActive(true);
 		Host.Frames(1);
 		return box;
+	}
+
+	/// <summary>Puts the player at x on the ground and runs some frames.</summary>
+	public static void Visit(NewPlayer p, float x, int frames = 2)
+	{
+		p.Teleport(new Vector3(x, 0.9f, 0));
+		Host.Frames(frames);
 	}
 
 	/// <summary>A component's GameObject under the first screen's layer, where level props stand.</summary>

@@ -24,12 +24,6 @@ public class TriggerTests
 		return t;
 	}
 
-	static void Visit(NewPlayer p, float x, int frames = 2)
-	{
-		p.Teleport(new Vector3(x, 0.9f, 0));
-		Host.Frames(frames);
-	}
-
 	[Fact]
 	public void J11_TriggersFireInRangeAndComeBackByTheirRefreshMode()
 	{
@@ -45,22 +39,22 @@ public class TriggerTests
 		Host.Frames(1);
 
 		p.disabled = true;
-		Visit(p, 5);
+		Play.Visit(p, 5);
 		Assert.True(screen.gameObject.activeSelf);
 		p.disabled = false;
-		Visit(p, 5);
+		Play.Visit(p, 5);
 		Assert.False(screen.gameObject.activeSelf);
-		Visit(p, 8);
+		Play.Visit(p, 8);
 		Assert.False(permanent.gameObject.activeSelf);
 		Assert.True(PlayerStats.FindTrigger(permanent));
-		Visit(p, 11, 3);
+		Play.Visit(p, 11, 3);
 		Assert.True(persistent.gameObject.activeSelf);
 		Assert.Equal(3, Sources("hum").Length);
-		Visit(p, 14);
+		Play.Visit(p, 14);
 		Assert.True(elsewhere.gameObject.activeSelf);
 
-		Visit(p, 30, 3);
-		Visit(p, 0, 3);
+		Play.Visit(p, 30, 3);
+		Play.Visit(p, 0, 3);
 		Assert.True(screen.gameObject.activeSelf);
 		permanent.gameObject.SetActive(true);
 		Assert.False(permanent.gameObject.activeSelf);
@@ -81,7 +75,7 @@ public class TriggerTests
 		Host.Frames(1);
 		Animator icon = Play.Field<Animator>(lamp, "interact");
 
-		Visit(p, 5);
+		Play.Visit(p, 5);
 		Assert.False(icon.GetBool("Hidden"));
 		Assert.False(lamp.GetComponent<Animator>().GetBool("Active"));
 		Host.Press(KeyCode.Space);
@@ -123,16 +117,16 @@ public class TriggerTests
 		On(bell);
 		Host.Frames(1);
 
-		Visit(p, 5);
+		Play.Visit(p, 5);
 		Host.Seconds(0.5f);
 		AudioSource w = Sources("wind").Single();
 		Assert.True(w.loop);
 		Assert.InRange(w.volume, 0.4f, 0.6f);
-		Visit(p, 13);
+		Play.Visit(p, 13);
 		Assert.Equal(0.4f, Sources("river").Single().volume, 2);
-		Visit(p, 14);
+		Play.Visit(p, 14);
 		Assert.Equal(0.6f, Sources("river").Single().volume, 2);
-		Visit(p, -5);
+		Play.Visit(p, -5);
 		AudioSource b = Sources("bell").Single();
 		Assert.Equal(0.5f, b.volume);
 		Assert.True(b.panStereo < 0);
@@ -153,12 +147,12 @@ public class TriggerTests
 		RectTransform box = FadeLoader.fl.canvas.Find("PopUpBox").GetComponent<RectTransform>();
 		Text text = box.Find("NewLevelText").GetComponent<Text>();
 
-		Visit(p, 5);
+		Play.Visit(p, 5);
 		Assert.True(box.gameObject.activeSelf);
 		Assert.InRange(box.anchoredPosition.y, 50, 100);
 		Host.Seconds(1.5f);
 		Assert.Equal(-150, box.anchoredPosition.y, 1);
-		Visit(p, 7);
+		Play.Visit(p, 7);
 		Assert.Equal(-150, box.anchoredPosition.y, 1);
 		Assert.Equal("Lake", text.text);
 		Host.Seconds(1.5f);
@@ -204,24 +198,24 @@ public class TriggerTests
 		Assert.Equal(0.25f, never.chanceForAnimation);
 		never.chanceForAnimation = 0;
 
-		Visit(p, 5);
+		Play.Visit(p, 5);
 		Assert.False(glow.activeSelf);
-		Visit(p, 8);
+		Play.Visit(p, 8);
 		Assert.True(glow.activeSelf);
-		Visit(p, 11);
+		Play.Visit(p, 11);
 		Host.Seconds(0.5f);
 		Assert.InRange(wall.GetComponent<SpriteRenderer>().color.a, 0.4f, 0.6f);
 		Host.Seconds(0.6f);
 		Assert.Equal(0, wall.GetComponent<SpriteRenderer>().color.a);
-		Visit(p, 14);
+		Play.Visit(p, 14);
 		Assert.False(never.GetComponent<Animator>().GetBool("Blink"));
 		Assert.False(never.enabled);
-		Visit(p, 17);
+		Play.Visit(p, 17);
 		Assert.Equal(1, phases.phase);
 		Assert.False(GameObject.Find("Kid 0"));
 		Assert.True(GameObject.Find("Kid 1"));
 		Assert.Equal(0.5f, never.chanceForAnimation);
-		Visit(p, 32);
+		Play.Visit(p, 32);
 		Assert.True(camera.GetComponent<Animator>().GetBool("Blink"));
 		Play.NoErrors();
 	}
