@@ -121,4 +121,23 @@ public class AreaTests
 		Assert.True(NewPlayer.p);
 		Play.NoErrors();
 	}
+
+	[Fact]
+	public void SceneHandlerWaitsForTheAudioPoolBeforeSettingItsSnapshot()
+	{
+		Play.Area();
+		Object.Destroy(AudioPool.ap.gameObject);
+		Host.Frames(1);
+		GameObject handler = Scenes.Make(Scenes.FirstArea, null);
+		handler.SetActive(false);
+		Scenes.Set(handler.AddComponent<SceneHandler>(), "snapshotName", Scenes.FirstArea);
+		handler.SetActive(true);
+		Host.Frames(2);
+		AudioPool pool = Scenes.Make("AudioPool", null).AddComponent<AudioPool>();
+		pool.master = new AudioMixer(Scenes.FirstArea);
+		Assert.Null(pool.master.current);
+		Host.Frames(1);
+		Assert.Equal(Scenes.FirstArea, pool.master.current.name);
+		Play.NoErrors();
+	}
 }
