@@ -46,8 +46,14 @@ public class ChainTests
 
 		Host.Press(KeyCode.Z);
 		Assert.Null(p.tether);
+		Transform node = chain.transform.GetChild(2);
+		p.Teleport(node.position + new Vector3(0, -0.5f, 0));
 		Host.Seconds(0.3f);
 		Assert.Null(p.tether);
+		Host.Seconds(0.3f);
+		p.Teleport(node.position + new Vector3(0, -0.5f, 0));
+		Host.Frames(3);
+		Assert.Same(node, p.tether);
 		Play.NoErrors();
 	}
 
