@@ -442,7 +442,6 @@ namespace StandIn
 			Input.mouse.Clear();
 			if (button >= 0) Input.mouse.Add(button);
 		}
-		public static void SetTouches(params Touch[] touches) { Input.touches = touches; }
 
 		/// <summary>Calls a method by name on every component of the object, as an animation event does.</summary>
 		public static void AnimationEvent(GameObject target, string method)

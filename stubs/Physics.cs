@@ -20,11 +20,9 @@ namespace UnityEngine
 	public struct RaycastHit2D
 	{
 		public Collider2D collider { get; internal set; }
-		public Vector2 point { get; internal set; }
 		public Vector2 normal { get; internal set; }
 		public float distance { get; internal set; }
 		public float fraction { get; internal set; }
-		public Transform transform { get { return collider ? collider.transform : null; } }
 	}
 
 	public static class Physics2D
@@ -49,7 +47,7 @@ namespace UnityEngine
 					float t;
 					Vector2 n;
 					if (Hit(b, origin, dir, distance, out t, out n))
-						hits.Add(new RaycastHit2D { collider = b, distance = t, point = origin + dir * t, normal = n, fraction = float.IsInfinity(distance) ? 0 : t / distance });
+						hits.Add(new RaycastHit2D { collider = b, distance = t, normal = n, fraction = float.IsInfinity(distance) ? 0 : t / distance });
 				}
 			}
 			return hits.OrderBy(h => h.distance).ToArray();

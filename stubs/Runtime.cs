@@ -23,9 +23,9 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public int fingerId { get; set; }
+		public Vector2 position { get; internal set; }
+		public Vector2 deltaPosition { get; internal set; }
+		public int fingerId { get; internal set; }
 	}
 
 	public static class Input

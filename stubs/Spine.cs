@@ -21,12 +21,11 @@ namespace Spine
 	public class TrackEntry
 	{
 		public string AnimationName { get; internal set; }
-		public bool Loop { get; internal set; }
 	}
 
 	public class AnimationStateData
 	{
-		public Dictionary<string, float> mixes = new Dictionary<string, float>();
+		Dictionary<string, float> mixes = new Dictionary<string, float>();
 		public void SetMix(string fromName, string toName, float duration) { mixes[fromName + ">" + toName] = duration; }
 	}
 
@@ -36,11 +35,11 @@ namespace Spine
 		public event TrackEntryEventDelegate Event;
 		public AnimationStateData Data { get; private set; } = new AnimationStateData();
 		public float TimeScale = 1;
-		public Dictionary<int, TrackEntry> tracks = new Dictionary<int, TrackEntry>();
+		Dictionary<int, TrackEntry> tracks = new Dictionary<int, TrackEntry>();
 
 		public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
 		{
-			return tracks[trackIndex] = new TrackEntry { AnimationName = animationName, Loop = loop };
+			return tracks[trackIndex] = new TrackEntry { AnimationName = animationName };
 		}
 		public void ClearTrack(int trackIndex) { tracks.Remove(trackIndex); }
 		public TrackEntry GetCurrent(int trackIndex) { TrackEntry t; return tracks.TryGetValue(trackIndex, out t) ? t : null; }
@@ -86,7 +85,6 @@ namespace Spine.Unity
 	public class SkeletonAnimation : SkeletonRenderer
 	{
 		public Spine.AnimationState state = new Spine.AnimationState();
-		public Spine.AnimationState AnimationState { get { return state; } }
 		public string AnimationName { get { TrackEntry t = state.GetCurrent(0); return t == null ? "" : t.AnimationName; } }
 	}
 
