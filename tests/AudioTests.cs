@@ -5,7 +5,6 @@ using Xunit;
 
 public class AudioTests
 {
-	static AudioClip Clip(float seconds) { return AudioClip.Create("clip", (int)(seconds * 1000), 1, 1000, false); }
 
 	static AudioSource[] Playing()
 	{
@@ -16,7 +15,7 @@ public class AudioTests
 	public void J20_OneShotsUsePooledSourcesAndLoopsFadeByKey()
 	{
 		Play.Area();
-		AudioClip shot = Clip(0.5f), loop = Clip(0.2f);
+		AudioClip shot = Play.Clip("clip", 0.5f), loop = Play.Clip("clip", 0.2f);
 		AudioPool.PlayOneShot(shot, 0.5f, 1.2f, true, Camera.main.transform.position.x + 100);
 		AudioSource s = Playing().Single();
 		Assert.Equal(0.5f, s.volume);
@@ -50,8 +49,8 @@ public class AudioTests
 		GameObject child = Scenes.Make("Thing", prop);
 		prop.SetActive(false);
 		AnimatorFunctions af = prop.AddComponent<AnimatorFunctions>();
-		Scenes.Set(af, "audioClip1", Clip(5));
-		Scenes.Set(af, "audioClipVariations", new[] { Clip(5) });
+		Scenes.Set(af, "audioClip1", Play.Clip("clip", 5));
+		Scenes.Set(af, "audioClipVariations", new[] { Play.Clip("clip", 5) });
 		Scenes.Set(af, "setToForeground", true);
 		Scenes.Set(af, "activateObject", child);
 		Scenes.Set(af, "particles", prop.GetComponent<ParticleSystem>());

@@ -5,7 +5,6 @@ using Xunit;
 
 public class CombatTests
 {
-	static AudioClip Clip(string name) { return AudioClip.Create(name, 44100, 1, 44100, false); }
 
 	/// <summary>A breakable standing on the ground, with break parts as children.</summary>
 	public static T Breakable<T>(string name, Vector2 at, int health, int parts = 0) where T : Breakable
@@ -17,8 +16,8 @@ public class CombatTests
 		g.transform.position = at;
 		b.mask = 1 << LayerMask.NameToLayer("Ground");
 		b.maxHealth = health;
-		Scenes.Set(b, "hitSounds", new System.Collections.Generic.List<AudioClip> { Clip("hit") });
-		Scenes.Set(b, "deathSound", Clip("death"));
+		Scenes.Set(b, "hitSounds", new System.Collections.Generic.List<AudioClip> { Play.Clip("hit") });
+		Scenes.Set(b, "deathSound", Play.Clip("death"));
 		for (int i = 0; i < parts; i++)
 		{
 			GameObject part = Scenes.Make("Part", g, typeof(PhysicsBase));
@@ -29,7 +28,6 @@ public class CombatTests
 		return b;
 	}
 
-	static bool Sounding(string clip) { return AudioPool.ap.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip); }
 
 	static NewPlayer Swordsman()
 	{
@@ -55,7 +53,7 @@ public class CombatTests
 		Assert.True(p.swingBox.position.x > Play.Pos(p).x);
 		Assert.Equal(2, box.health);
 		Assert.Same(states[1], box.GetComponent<SpriteRenderer>().sprite);
-		Assert.True(Sounding("hit"));
+		Assert.True(Play.Sounding("hit"));
 		Host.Seconds(0.2f);
 		Assert.False(p.swingBox.gameObject.activeSelf);
 		Assert.True(Play.Pos(box).x > 1.55f);
@@ -77,7 +75,7 @@ public class CombatTests
 		Host.Press(KeyCode.X);
 		Host.Frames(2);
 		Assert.Equal(0, box.health);
-		Assert.True(Sounding("death"));
+		Assert.True(Play.Sounding("death"));
 		Assert.False(box.GetComponent<SpriteRenderer>().enabled);
 		Assert.False(box.GetComponent<BoxCollider2D>().enabled);
 		PhysicsBase[] parts = box.GetComponentsInChildren<PhysicsBase>().Where(b => b != box).ToArray();
@@ -145,7 +143,7 @@ public class EnemyTests
 		Scenes.Make("Eye", e.gameObject).layer = e.gameObject.layer;
 		e.gameObject.AddComponent<Animator>();
 		e.maxSpeed = 8;
-		e.attackHitSound = AudioClip.Create("bite", 44100, 1, 44100, false);
+		e.attackHitSound = Play.Clip("bite");
 		return e;
 	}
 

@@ -5,19 +5,17 @@ using Xunit;
 
 public class ElevatorTests
 {
-	static bool Sounding(string clip) { return AudioPool.ap.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip); }
 	static bool Heard(string clip, float seconds)
 	{
 		bool heard = false;
 		for (int i = 0; i < seconds * 60; i++)
 		{
 			Host.Frames(1);
-			heard |= Sounding(clip);
+			heard |= Play.Sounding(clip);
 		}
 		return heard;
 	}
 
-	static AudioClip Clip(string name) { return AudioClip.Create(name, 44100, 1, 44100, false); }
 
 	static MovingPlatform Elevator()
 	{
@@ -37,9 +35,9 @@ public class ElevatorTests
 		GameObject lever = Scenes.Make("Lever", g, typeof(Animator));
 		lever.transform.localPosition = new Vector3(0, 1, 0);
 		Scenes.Set(lever.AddComponent<Lever>(), "triggerRange", 2f);
-		Scenes.Set(lift, "launching", Clip("launch"));
-		Scenes.Set(lift, "stop", Clip("clunk"));
-		Scenes.Set(lift, "squeak", Clip("squeak"));
+		Scenes.Set(lift, "launching", Play.Clip("launch"));
+		Scenes.Set(lift, "stop", Play.Clip("clunk"));
+		Scenes.Set(lift, "squeak", Play.Clip("squeak"));
 		g.SetActive(true);
 		Host.Frames(1);
 		return lift;
@@ -57,7 +55,7 @@ public class ElevatorTests
 		Host.Frames(2);
 		Host.Press(KeyCode.X);
 		Host.Frames(2);
-		Assert.True(Sounding("launch"));
+		Assert.True(Play.Sounding("launch"));
 		Assert.Equal(1, lift.GetComponentInChildren<Animator>().GetInteger("Direction"));
 		Assert.True(Heard("clunk", 3));
 		Assert.Equal(5, Play.Pos(lift).y, 1);

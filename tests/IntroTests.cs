@@ -5,11 +5,6 @@ using Xunit;
 
 public class IntroTests
 {
-	static bool Sounding(string clip)
-	{
-		return AudioPool.ap.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip);
-	}
-
 	[Fact]
 	public void J21_IntroHoldsTheDarkThenFadesInAndTheTitleLeavesOnFirstMove()
 	{
@@ -20,7 +15,7 @@ public class IntroTests
 		SpriteRenderer title = GameObject.Find("Title").GetComponent<SpriteRenderer>();
 		Assert.Equal(1, fader.color.a);
 		Assert.True(NewPlayer.p.disabled);
-		Assert.True(Sounding("intro"));
+		Assert.True(Play.Sounding("intro"));
 
 		Host.Seconds(1.9f);
 		Assert.True(NewPlayer.p.disabled);
@@ -33,7 +28,7 @@ public class IntroTests
 		Assert.Equal(1, title.color.a);
 
 		Host.Press(KeyCode.RightArrow);
-		Assert.True(Sounding("title out"));
+		Assert.True(Play.Sounding("title out"));
 		Host.Seconds(1);
 		Assert.InRange(title.color.a, 0.45f, 0.55f);
 		Host.Seconds(1.1f);
@@ -82,7 +77,7 @@ public class IntroTests
 		Host.Seconds(6.5f);
 		Host.Press(KeyCode.RightArrow);
 		Host.Seconds(2.5f);
-		AudioPool.PlayLoop(AudioClip.Create("music", 44100 * 60, 1, 44100, false), "music", 1, 1, 0, true);
+		AudioPool.PlayLoop(Play.Clip("music", 60), "music", 1, 1, 0, true);
 		FadeLoader.HardLoad("DemoEnd", Vector2.zero, 0, 0);
 		Host.Seconds(1.5f);
 		Assert.Equal("DemoEnd", FadeLoader.activeScene);

@@ -33,8 +33,8 @@ public class ItemTests
 		GameObject insulin = Scenes.Make("Insulin", GameObject.Find("Layer"), typeof(Insulin));
 		insulin.GetComponent<DialogueParser>().filePath = "Guide";
 		Insulin i = insulin.GetComponent<Insulin>();
-		i.birdFlutter = AudioClip.Create("flutter", 44100, 1, 44100, false);
-		i.itemGet = AudioClip.Create("item get", 44100, 1, 44100, false);
+		i.birdFlutter = Play.Clip("flutter");
+		i.itemGet = Play.Clip("item get");
 		Scenes.Make("Sprite", Scenes.Make("Insulin Graphic", null, typeof(Spine.Unity.BoneFollower)), typeof(SpriteRenderer));
 		Animator fatty = Triggered("Fatty Fat Cakes"), room = Triggered("Secret Room 1");
 		Host.Frames(1);
@@ -124,7 +124,7 @@ public class ItemTests
 	{
 		Play.Area();
 		GameObject fatty = Scenes.Make("Fatty", null, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Fatty));
-		Scenes.Set(fatty.GetComponent<Fatty>(), "popSound", AudioClip.Create("pop", 44100, 1, 44100, false));
+		Scenes.Set(fatty.GetComponent<Fatty>(), "popSound", Play.Clip("pop"));
 		fatty.GetComponent<Fatty>().Shrink();
 		Assert.False(fatty.GetComponent<BoxCollider2D>().enabled);
 		Assert.Single(AudioPool.ap.GetComponentsInChildren<AudioSource>());

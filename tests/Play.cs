@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
@@ -72,6 +73,12 @@ public static class Play
 	}
 
 	public static Vector3 Pos(Component c) { return c.transform.position; }
+
+	/// <summary>A blank sound of the given length.</summary>
+	public static AudioClip Clip(string name, float seconds = 1) { return AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false); }
+
+	/// <summary>A pooled source is playing the clip of that name.</summary>
+	public static bool Sounding(string clip) { return AudioPool.ap.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip); }
 
 	/// <summary>Reads a field the scripts keep to themselves.</summary>
 	public static T Field<T>(object target, string name)

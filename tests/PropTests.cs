@@ -14,7 +14,7 @@ public class PropTests
 		RotateSprite rotate = fan.AddComponent<RotateSprite>();
 		rotate.speed = 90;
 		rotate.tickInterval = 0.5f;
-		Scenes.Set(rotate, "tickSound", AudioClip.Create("tick", 44100, 1, 44100, false));
+		Scenes.Set(rotate, "tickSound", Play.Clip("tick"));
 		fan.SetActive(true);
 		GameObject flower = Scenes.Make("Flower", null, typeof(Animator), typeof(RandomAnimatorSpeed));
 		GameObject sign = Scenes.Make("Sign", null, typeof(SpriteRenderer));

@@ -8,8 +8,6 @@ using Xunit;
 
 public class PuzzleTests
 {
-	static AudioClip Clip(string name) { return AudioClip.Create(name, 44100, 1, 44100, false); }
-	static bool Sounding(string clip) { return AudioPool.ap.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip); }
 	static Sprite[] Sprites(string prefix, int n) { return Enumerable.Range(0, n).Select(i => new Sprite(prefix + i, 1, 1)).ToArray(); }
 
 	static PianoHandler Piano()
@@ -27,7 +25,7 @@ public class PuzzleTests
 		}
 		Scenes.Set(piano, "keys", keys);
 		Scenes.Set(piano, "allPrompts", prompts);
-		Scenes.Set(piano, "notes", "abcdefg".Select(n => Clip("note " + n)).ToArray());
+		Scenes.Set(piano, "notes", "abcdefg".Select(n => Play.Clip("note " + n)).ToArray());
 		Scenes.Set(piano, "songs", new System.Collections.Generic.List<string> { "lullaby: cab" });
 		return piano;
 	}
@@ -59,7 +57,7 @@ public class PuzzleTests
 		Host.Frames(1);
 		Host.Hold(KeyCode.C);
 		Host.Frames(1);
-		Assert.True(Sounding("note c"));
+		Assert.True(Play.Sounding("note c"));
 		Image c = piano.transform.GetChild(2).GetComponent<Image>();
 		Assert.Equal(0.8f, c.transform.localScale.x, 3);
 		Assert.Equal(0.5f, c.color.r);
@@ -87,8 +85,8 @@ public class PuzzleTests
 		Scenes.Set(door, "triggerAnim", new AnimValue { valueName = "Right", type = AnimValue.valueType.Trigger });
 		Scenes.Set(door, "resetAnim", new AnimValue { valueName = "Reset", type = AnimValue.valueType.Trigger });
 		Scenes.Set(door, "wrongAnim", new AnimValue { valueName = "Wrong", type = AnimValue.valueType.Trigger });
-		Scenes.Set(door, "doorbellSound", Clip("bell " + letter));
-		Scenes.Set(door, "finalDoorbell", Clip("chime"));
+		Scenes.Set(door, "doorbellSound", Play.Clip("bell " + letter));
+		Scenes.Set(door, "finalDoorbell", Play.Clip("chime"));
 		door.gameObject.SetActive(true);
 		return door;
 	}
@@ -133,14 +131,14 @@ public class PuzzleTests
 			PressAt(p, door);
 		Assert.Equal("debab", MindDoor.openedDoors);
 		Host.AnimationEvent(b.gameObject, "PlayDoorbell");
-		Assert.True(Sounding("chime"));
+		Assert.True(Play.Sounding("chime"));
 		Assert.True(mega.GetBool("Peak"));
 		Host.AnimationEvent(d.gameObject, "PlayDoorbell");
-		Assert.False(Sounding("bell d"));
+		Assert.False(Play.Sounding("bell d"));
 		p.Teleport(new Vector3(2, 0.9f, 0));
 		Host.Frames(1);
 		Host.AnimationEvent(d.gameObject, "PlayDoorbell");
-		Assert.True(Sounding("bell d"));
+		Assert.True(Play.Sounding("bell d"));
 
 		MegaDoorButton button = MegaButton(mega, new Vector2(10, 1));
 		PressAt(p, button);
@@ -199,14 +197,14 @@ public class PuzzleTests
 		Assert.Equal(new Vector3(12, 3, 0), platform.position);
 
 		GameObject bell = Scenes.Make("Bell", null, typeof(AnimatorFunctions), typeof(DoorbellSound));
-		Scenes.Set(bell.GetComponent<AnimatorFunctions>(), "audioClip1", Clip("buzz"));
-		Scenes.Set(bell.GetComponent<AnimatorFunctions>(), "audioClip4", Clip("ding"));
+		Scenes.Set(bell.GetComponent<AnimatorFunctions>(), "audioClip1", Play.Clip("buzz"));
+		Scenes.Set(bell.GetComponent<AnimatorFunctions>(), "audioClip4", Play.Clip("ding"));
 		Host.Frames(1);
 		bell.GetComponent<DoorbellSound>().PlayDoorbellSound();
-		Assert.True(Sounding("buzz"));
+		Assert.True(Play.Sounding("buzz"));
 		MindDoor.openedDoors = MindDoor.sequence;
 		bell.GetComponent<DoorbellSound>().PlayDoorbellSound();
-		Assert.True(Sounding("ding"));
+		Assert.True(Play.Sounding("ding"));
 		Play.NoErrors();
 	}
 
@@ -218,7 +216,7 @@ public class PuzzleTests
 		Scenes.Set(t, "triggerRange", 1.5f);
 		Scenes.Set(t, "overlayImage", new Sprite("sword art", 1, 1));
 		Scenes.Set(t, "actionIcons", Sprites("action ", 4));
-		Scenes.Set(t.GetComponent<SwordOverlay>(), "activateSound", Clip("shing"));
+		Scenes.Set(t.GetComponent<SwordOverlay>(), "activateSound", Play.Clip("shing"));
 		t.gameObject.SetActive(true);
 		Host.Frames(1);
 		p.Teleport(new Vector3(2.5f, 0.9f, 0));
@@ -231,7 +229,7 @@ public class PuzzleTests
 		Assert.True(PlayerStats.inDialogue);
 		Host.Seconds(0.6f);
 		Assert.InRange(overlay.color.a, 0.5f, 0.7f);
-		Assert.True(Sounding("shing"));
+		Assert.True(Play.Sounding("shing"));
 		Host.Seconds(0.5f);
 		Assert.Equal(1, overlay.color.a);
 

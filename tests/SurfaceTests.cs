@@ -6,7 +6,6 @@ using Xunit;
 
 public class SurfaceTests
 {
-	static bool Sounding(string clip) { return AudioPool.ap.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip); }
 
 	[Fact]
 	public void J19_StepsSoundAndRaiseDustFromTheSurfacesPreset()
@@ -24,11 +23,11 @@ public class SurfaceTests
 
 		SkeletonAnimation spine = p.GetComponentInChildren<SkeletonAnimation>();
 		spine.state.FireEvent("Footstep");
-		Assert.True(Sounding("step"));
+		Assert.True(Play.Sounding("step"));
 		Assert.InRange(preset.stepEmitter.particleCount, 5, 7);
 		Assert.InRange(preset.poofEmitter.particleCount, 1, 2);
 		spine.state.FireEvent("Jump");
-		Assert.True(Sounding("blank"));
+		Assert.True(Play.Sounding("blank"));
 		spine.state.FireEvent("Land");
 		Assert.Equal(3, AudioPool.ap.GetComponentsInChildren<AudioSource>().Count(s => s.isPlaying && s.clip.name == "step"));
 		Play.NoErrors();
@@ -38,7 +37,7 @@ public class SurfaceTests
 	public void ASlipperySurfaceFreesThePlayerPlaysTheSlideAndLaunchesAtItsJumpPoint()
 	{
 		NewPlayer p = Play.Area();
-		StepperLibrary.sl.stepperPresets[0].slideSound = AudioClip.Create("slide", 44100, 1, 44100, false);
+		StepperLibrary.sl.stepperPresets[0].slideSound = Play.Clip("slide");
 		GameObject ice = Play.Box("Ice", new Vector2(10, 0.25f), new Vector2(10, 0.5f), "Ground");
 		Stepper slide = ice.AddComponent<Stepper>();
 		slide.slippery = true;
@@ -49,7 +48,7 @@ public class SurfaceTests
 		Assert.Same(slide, p.step);
 		Assert.Contains("Set to free", Host.Log);
 		Assert.Equal(0, p.friction);
-		Assert.True(Sounding("slide"));
+		Assert.True(Play.Sounding("slide"));
 		// Input doesn't steer on ice; the player arrives with speed and slides to the lip.
 		p.velocity = new Vector2(0.1f, 0);
 		for (int i = 0; i < 120 && !p.jumping; i++) Host.Frames(1);

@@ -7,7 +7,6 @@ using Xunit;
 
 public class TriggerTests
 {
-	static AudioClip Clip(string name) { return AudioClip.Create(name, 44100 * 10, 1, 44100, false); }
 	static AudioSource[] Sources(string clip) { return AudioPool.ap.GetComponentsInChildren<AudioSource>().Where(s => s.isPlaying && s.clip.name == clip).ToArray(); }
 
 	static T Trig<T>(string name, float x, float range, TriggerRefresh refresh, params System.Type[] more) where T : Trigger
@@ -32,7 +31,7 @@ public class TriggerTests
 		AudioOneShot screen = On(Trig<AudioOneShot>("Screen", 5, 1, TriggerRefresh.OnScreenChange));
 		AudioOneShot permanent = On(Trig<AudioOneShot>("Permanent", 8, 1, TriggerRefresh.Permanent));
 		AudioOneShot persistent = On(Trig<AudioOneShot>("Persistent", 11, 1, TriggerRefresh.Persistent));
-		Scenes.Set(persistent, "sound", Clip("hum"));
+		Scenes.Set(persistent, "sound", Play.Clip("hum", 10));
 		AudioOneShot elsewhere = Trig<AudioOneShot>("Elsewhere", 14, 1, TriggerRefresh.OnSceneLoad);
 		elsewhere.transform.SetParent(null, true);
 		On(elsewhere);
@@ -100,18 +99,18 @@ public class TriggerTests
 	{
 		NewPlayer p = Play.Area();
 		AudioLoop wind = Trig<AudioLoop>("Wind", 5, 1, TriggerRefresh.OnSceneLoad);
-		Scenes.Set(wind, "sound", Clip("wind"));
+		Scenes.Set(wind, "sound", Play.Clip("wind", 10));
 		Scenes.Set(wind, "soundName", "wind");
 		Scenes.Set(wind, "endVol", 1f);
 		Scenes.Set(wind, "transitionTime", 1f);
 		On(wind);
 		AudioLoop river = Trig<AudioLoop>("River", 15, 4, TriggerRefresh.Persistent);
-		Scenes.Set(river, "sound", Clip("river"));
+		Scenes.Set(river, "sound", Play.Clip("river", 10));
 		Scenes.Set(river, "soundName", "river");
 		Scenes.Set(river, "endVol", 0.8f);
 		On(river);
 		AudioOneShot bell = Trig<AudioOneShot>("Bell", -5, 1, TriggerRefresh.OnSceneLoad);
-		Scenes.Set(bell, "sound", Clip("bell"));
+		Scenes.Set(bell, "sound", Play.Clip("bell", 10));
 		Scenes.Set(bell, "volume", 0.5f);
 		Scenes.Set(bell, "pan", true);
 		On(bell);
