@@ -79,6 +79,11 @@ namespace UnityEngine
 				foreach (Transform d in Hierarchy(c, includeInactive)) yield return d;
 		}
 
+		internal static IEnumerable<Component> ComponentsIn(Transform t, bool includeInactive)
+		{
+			return Hierarchy(t, includeInactive).SelectMany(x => x.gameObject.components).Where(c => !c.destroyed);
+		}
+
 		// Messages for a subtree whose activeInHierarchy changed.
 		internal static void Propagate(GameObject root, bool nowActive)
 		{

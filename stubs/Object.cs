@@ -133,8 +133,7 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return tf.GetComponentsInChildren<T>(includeInactive); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
 		{
-			return Engine.Hierarchy(tf, includeInactive).SelectMany(t => t.gameObject.components)
-				.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+			return Engine.ComponentsIn(tf, includeInactive).Where(type.IsInstanceOfType).ToArray();
 		}
 
 		public static GameObject Find(string name)
@@ -167,13 +166,11 @@ namespace UnityEngine
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public T GetComponentInChildren<T>()
 		{
-			return Engine.Hierarchy(transform, false).SelectMany(t => t.gameObject.components)
-				.Where(c => !c.destroyed && c is T).Cast<T>().FirstOrDefault();
+			return Engine.ComponentsIn(transform, false).OfType<T>().FirstOrDefault();
 		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
-			return Engine.Hierarchy(transform, includeInactive).SelectMany(t => t.gameObject.components)
-				.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
+			return Engine.ComponentsIn(transform, includeInactive).OfType<T>().ToArray();
 		}
 		public T GetComponentInParent<T>()
 		{
