@@ -139,9 +139,9 @@ public class PlayerStats : MonoBehaviour {
 
     static public void AddTrigger(Trigger t) {
         if (!Instance) return;
-        // Triggers are keyed by scene build index and position, "3/12.5/-4", so two triggers at
+        // Triggers are keyed by their scene's build index and position, "3/12.5/-4", so two triggers at
         // the same spot in one scene share a key.
-        string index = SceneManager.GetActiveScene().buildIndex + "/" + t.transform.position.x + "/" + t.transform.position.y;
+        string index = t.gameObject.scene.buildIndex + "/" + t.transform.position.x + "/" + t.transform.position.y;
 
         // The first call records the key; a repeat call hides a non-visual trigger instead.
         if (!Instance.activatedSceneTriggers.Contains(index)) Instance.activatedSceneTriggers.Add(index);
@@ -151,7 +151,7 @@ public class PlayerStats : MonoBehaviour {
     static public bool FindTrigger(Trigger t) {
         if (!Instance) return false;
         if (Instance.activatedSceneTriggers.Count < 1) return false;
-        string index = SceneManager.GetActiveScene().buildIndex + "/" + t.transform.position.x + "/" + t.transform.position.y;
+        string index = t.gameObject.scene.buildIndex + "/" + t.transform.position.x + "/" + t.transform.position.y;
         return Instance.activatedSceneTriggers.Contains(index);
     }
 

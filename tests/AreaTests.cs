@@ -24,8 +24,8 @@ public class AreaTests
 		return t;
 	}
 
-	/// <summary>Area1 and Area2 linked both ways; Area3 linked from nowhere.</summary>
-	static void TwoAreas()
+	/// <summary>Area1 and Area2 linked both ways; Area3 linked from nowhere. More content comes from more.</summary>
+	internal static void TwoAreas(System.Action<string, GameObject> more = null)
 	{
 		Play.Fresh();
 		Scenes.Extra = (name, root) =>
@@ -37,6 +37,7 @@ public class AreaTests
 				Link(root, -10, Scenes.FirstArea, new Vector2(5, 0.9f));
 				Scenes.Set(root.AddComponent<SceneHandler>(), "snapshotName", "Area2");
 			}
+			if (more != null) more(name, root);
 		};
 		Host.RegisterScene("Area2", () => Scenes.BuildArea("Area2", false));
 		Host.RegisterScene("Area3", () => Scenes.BuildArea("Area3", false));

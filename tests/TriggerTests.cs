@@ -61,6 +61,32 @@ public class TriggerTests
 	}
 
 	[Fact]
+	public void PermanentTriggersAtOneSpotInTwoAreasFireEachInItsOwnArea()
+	{
+		var chimes = new Dictionary<string, AudioOneShot>();
+		AreaTests.TwoAreas((name, root) =>
+		{
+			GameObject g = Scenes.Make("Chime", root.transform.Find("Screen/Layer").gameObject);
+			g.transform.position = new Vector3(-14, 1, 0);
+			AudioOneShot chime = chimes[name] = g.AddComponent<AudioOneShot>();
+			Scenes.Set(chime, "triggerRange", 1f);
+			chime.refresh = TriggerRefresh.Permanent;
+		});
+		NewPlayer p = NewPlayer.p;
+		Play.Visit(p, -14);
+		Assert.False(chimes[Scenes.FirstArea].gameObject.activeSelf);
+
+		p.Teleport(new Vector3(9.5f, 0.9f, 0));
+		Host.Seconds(2);
+		Assert.Equal("Area2", FadeLoader.activeScene);
+		Assert.True(chimes["Area2"].gameObject.activeInHierarchy);
+		Play.Visit(p, -14);
+		Assert.False(chimes["Area2"].gameObject.activeSelf);
+		Assert.Equal(2, Play.Field<List<string>>(PlayerStats.Instance, "activatedSceneTriggers").Count);
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void AnimationTriggersFireOnActionOrWhenCalledAndShowTheirEndOnReentry()
 	{
 		NewPlayer p = Play.Area();
