@@ -48,12 +48,6 @@ public class LevelIntro : Trigger
         base.Start();
         box = FadeLoader.fl.canvas.Find("PopUpBox").GetComponent<RectTransform>();
         t = box.Find("NewLevelText").GetComponent<Text>();
-        t.text = levelName;
-        // The box fits the text plus padding on both sides, e.g. 200 px of text gives 280.
-        w = t.preferredWidth + boxPadding * 2;
-        box.sizeDelta = new Vector2(w, box.sizeDelta.y);
-        // For w = 280, finalX = -140 - 100 = -240.
-        finalX = w / -2 - screenPadding;
         finalY = -screenPadding - box.rect.height / 2;
 	}
 
@@ -64,6 +58,12 @@ public class LevelIntro : Trigger
             return;
         }
 
+        t.text = levelName;
+        // The box fits the text plus padding on both sides, e.g. 200 px of text gives 280.
+        w = t.preferredWidth + boxPadding * 2;
+        box.sizeDelta = new Vector2(w, box.sizeDelta.y);
+        // For w = 280, finalX = -140 - 100 = -240.
+        finalX = w / -2 - screenPadding;
         box.gameObject.SetActive(true);
         box.anchoredPosition = new Vector2(finalX, box.rect.height);
         // Runs on PlayerStats.Instance so the coroutine survives this trigger being deactivated

@@ -179,7 +179,7 @@ public class TriggerTests
 		Assert.Equal(-150, box.anchoredPosition.y, 1);
 		Play.Visit(p, 7);
 		Assert.Equal(-150, box.anchoredPosition.y, 1);
-		Assert.Equal("Lake", text.text);
+		Assert.Equal("Forest", text.text);
 		Host.Seconds(1.5f);
 		Assert.Equal(-150, box.anchoredPosition.y, 1);
 		Host.Seconds(3);
