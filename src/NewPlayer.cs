@@ -254,6 +254,10 @@ public class NewPlayer : Attackable
 		}
 		if (followSlope) {
 			SetDefaultStats();
+		} else if (OnGround() && (!step || !step.slippery)) {
+			// Back on plain ground, limits a slide's launch left loose return to the inspector's.
+			maxFall = mainMaxFall;
+			maxSpeed = mainMaxSpeed;
 		}
 	}
 	

@@ -54,6 +54,14 @@ public class SurfaceTests
 		for (int i = 0; i < 120 && !p.jumping; i++) Host.Frames(1);
 		Assert.True(p.jumping);
 		Assert.True(p.velocity.y > 0);
+		// Steered off the ice in the air, the player lands on plain ground with the inspector's limits.
+		Host.Hold(KeyCode.RightArrow);
+		for (int i = 0; i < 180 && (p.jumping || p.step == slide); i++) Host.Frames(1);
+		Host.Release(KeyCode.RightArrow);
+		Host.Frames(2);
+		Assert.NotSame(slide, p.step);
+		Assert.Equal(5, p.maxSpeed);
+		Assert.Equal(15, p.maxFall);
 		Play.NoErrors();
 	}
 
