@@ -349,8 +349,6 @@ public class FadeLoader : MonoBehaviour
     {
         foreach(Trigger t in sceneRefreshTriggers)
         {
-            // The "t" check comes after "t.isVisual" is read, so a destroyed trigger in the list
-            // fails at that first line.
             if (t.isVisual)
                 t.enabled = true;
 
@@ -394,6 +392,8 @@ public class FadeLoader : MonoBehaviour
         sceneLinks.Clear();
         allLoadedScenes.Clear();
         loadQueue.Clear();
+        sceneRefreshTriggers.Clear();
+        screenRefreshTriggers.Clear();
         GameMaster.frameActivators.Clear();
         CameraMovement.onScreenTransition = null;
         MindDoor.openedDoors = string.Empty;

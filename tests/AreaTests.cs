@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using StandIn;
 using UnityEngine;
@@ -107,6 +108,13 @@ public class AreaTests
 	public void RestartAllClearsTheStaticsAndBootsAgain()
 	{
 		TwoAreas();
+		AudioOneShot screen = Add<AudioOneShot>(GameObject.Find("Layer"), "Chirp", new Vector2(5, 1)), scene = Add<AudioOneShot>(GameObject.Find("Layer"), "Hoot", new Vector2(-5, 1));
+		screen.refresh = TriggerRefresh.OnScreenChange;
+		Scenes.Set(screen, "triggerRange", 1f);
+		Scenes.Set(scene, "triggerRange", 1f);
+		Play.Visit(NewPlayer.p, 5);
+		Play.Visit(NewPlayer.p, -5);
+		Assert.False(screen.gameObject.activeSelf || scene.gameObject.activeSelf);
 		MindDoor.openedDoors = "deb";
 		PlayerStats.inDialogue = true;
 		FadeLoader.RestartAll();
@@ -120,6 +128,9 @@ public class AreaTests
 		Host.Seconds(3);
 		Assert.Equal(Scenes.FirstArea, FadeLoader.activeScene);
 		Assert.True(NewPlayer.p);
+		// The old run's triggers are not kept for the next refresh.
+		foreach (string list in new[] { "sceneRefreshTriggers", "screenRefreshTriggers" })
+			Assert.DoesNotContain(Play.Field<List<Trigger>>(FadeLoader.fl, list), t => !t);
 		Play.NoErrors();
 	}
 
