@@ -351,7 +351,7 @@ namespace UnityEngine
 				if (c is Transform) { c.gameObject.destroyed = true; gameObjects.Remove(c.gameObject); }
 				if (c is MonoBehaviour) behaviours.Remove((MonoBehaviour)c);
 			}
-			if (g != null)
+			if ((object)g != null)
 			{
 				if (g.transform.parent != null) g.transform.parent.children.Remove(g.transform);
 			}
