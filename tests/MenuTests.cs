@@ -1,3 +1,4 @@
+using System.Linq;
 using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
@@ -41,14 +42,22 @@ public class MenuTests
 	{
 		Play.Menu();
 		MenuHandler menu = Object.FindObjectOfType<MenuHandler>();
-		Animator start = GameObject.Find("Start").GetComponent<Animator>(), quit = GameObject.Find("Quit").GetComponent<Animator>();
+		Animator start = GameObject.Find("Start").GetComponent<Animator>(), link = GameObject.Find("Kickstarter").GetComponent<Animator>();
 		Assert.True(start.GetBool("Selected"));
 
 		Host.Press(KeyCode.DownArrow);
 		Assert.Equal(1, menu.index);
-		Assert.True(quit.GetBool("Selected"));
+		Assert.True(link.GetBool("Selected"));
 		Assert.False(start.GetBool("Selected"));
+		Host.Frames(1);
+		Host.Press(KeyCode.Space);
+		Assert.StartsWith("https://crowdfunding.example/", Host.OpenedUrls.Single());
 
+		Host.Press(KeyCode.DownArrow);
+		Host.Frames(1);
+		Host.Press(KeyCode.Space);
+		Assert.StartsWith("https://store.example/", Host.OpenedUrls[1]);
+		Host.Press(KeyCode.DownArrow);
 		Host.Frames(1);
 		Host.Press(KeyCode.Space);
 		Assert.True(Host.Quit);
@@ -63,7 +72,7 @@ public class MenuTests
 		Host.Press(KeyCode.UpArrow);
 		Assert.Equal(0, menu.index);
 		Host.Press(KeyCode.DownArrow, 60);
-		Assert.Equal(1, menu.index);
+		Assert.Equal(3, menu.index);
 
 		Scenes.Set(menu, "loopMenu", true);
 		Host.Frames(1);
@@ -71,26 +80,20 @@ public class MenuTests
 		Assert.Equal(0, menu.index);
 		Host.Frames(1);
 		Host.Press(KeyCode.UpArrow);
-		Assert.Equal(1, menu.index);
+		Assert.Equal(3, menu.index);
 	}
 
 	[Fact]
-	public void QuitNeedsSetToQuitAndTheLinkButtonsOpenTheirAddresses()
+	public void QuitNeedsSetToQuit()
 	{
 		Play.Menu();
 		MainMenuFunctions functions = Object.FindObjectOfType<MainMenuFunctions>();
-		Object.FindObjectOfType<MenuHandler>().index = 1;
+		Object.FindObjectOfType<MenuHandler>().index = 3;
 		functions.TriggerFunction();
 		Assert.False(Host.Quit);
 		functions.SetToQuit();
 		functions.TriggerFunction();
 		Assert.True(Host.Quit);
-
-		functions.OpenKickstarter();
-		functions.OpenSteamPage();
-		Assert.Equal(2, Host.OpenedUrls.Count);
-		Assert.StartsWith("https://crowdfunding.example/", Host.OpenedUrls[0]);
-		Assert.StartsWith("https://store.example/", Host.OpenedUrls[1]);
 	}
 
 	[Fact]
