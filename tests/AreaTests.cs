@@ -108,10 +108,9 @@ public class AreaTests
 	public void RestartAllClearsTheStaticsAndBootsAgain()
 	{
 		TwoAreas();
-		AudioOneShot screen = Add<AudioOneShot>(GameObject.Find("Layer"), "Chirp", new Vector2(5, 1)), scene = Add<AudioOneShot>(GameObject.Find("Layer"), "Hoot", new Vector2(-5, 1));
-		screen.refresh = TriggerRefresh.OnScreenChange;
-		Scenes.Set(screen, "triggerRange", 1f);
-		Scenes.Set(scene, "triggerRange", 1f);
+		AudioOneShot screen = TriggerTests.On(TriggerTests.Trig<AudioOneShot>("Chirp", 5, 1, TriggerRefresh.OnScreenChange));
+		AudioOneShot scene = TriggerTests.On(TriggerTests.Trig<AudioOneShot>("Hoot", -5, 1, TriggerRefresh.OnSceneLoad));
+		Host.Frames(1);
 		Play.Visit(NewPlayer.p, 5);
 		Play.Visit(NewPlayer.p, -5);
 		Assert.False(screen.gameObject.activeSelf || scene.gameObject.activeSelf);

@@ -9,7 +9,7 @@ public class TriggerTests
 {
 	static AudioSource[] Sources(string clip) { return AudioPool.ap.GetComponentsInChildren<AudioSource>().Where(s => s.isPlaying && s.clip.name == clip).ToArray(); }
 
-	static T Trig<T>(string name, float x, float range, TriggerRefresh refresh, params System.Type[] more) where T : Trigger
+	internal static T Trig<T>(string name, float x, float range, TriggerRefresh refresh, params System.Type[] more) where T : Trigger
 	{
 		T t = Play.Prop<T>(name, new Vector2(x, 1), more);
 		Scenes.Set(t, "triggerRange", range);
@@ -17,7 +17,7 @@ public class TriggerTests
 		return t;
 	}
 
-	static T On<T>(T t) where T : Component
+	internal static T On<T>(T t) where T : Component
 	{
 		t.gameObject.SetActive(true);
 		return t;
