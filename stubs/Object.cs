@@ -1,6 +1,7 @@
 // Stand-in for Unity's object model (UnityEngine.Object, GameObject, Component, Behaviour,
 // MonoBehaviour, Transform, RectTransform): written from what the game's scripts call, with Unity's
-// semantics for fake null, messages, activation, coroutines and invokes. Not Unity's code.
+// semantics for fake null (setting enabled on a destroyed Behaviour throws), messages, activation,
+// coroutines and invokes. Not Unity's code.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -191,6 +192,7 @@ namespace UnityEngine
 			get { return enabledFlag; }
 			set
 			{
+				if (destroyed) throw new InvalidOperationException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
 				if (enabledFlag == value) return;
 				enabledFlag = value;
 				MonoBehaviour mb = this as MonoBehaviour;
