@@ -33,6 +33,7 @@ public class FadeLoader : MonoBehaviour
 
     private static bool isPreloading;
     private static AsyncOperation async;
+    private static IEnumerator loading;
 
     private static List<Trigger> sceneRefreshTriggers = new List<Trigger>();
     private static List<Trigger> screenRefreshTriggers = new List<Trigger>();
@@ -111,8 +112,7 @@ public class FadeLoader : MonoBehaviour
             t.Preload();
         }
 
-        // Only one preload pass at a time; anything queued meanwhile waits for the next
-        // TriggerPreloads.
+        // Only one preload pass at a time; the running pass also loads anything queued meanwhile.
         if (!isPreloading)
             fl.StartCoroutine(PreloadCoroutine());
     }
@@ -160,8 +160,11 @@ public class FadeLoader : MonoBehaviour
             sceneGOs.Remove(removeKeys[i]);
         }
 
-        foreach (string currentScene in loadQueue)
+        // The queue is read again from the front after each load, because Preload may have added to
+        // it while the pass waited.
+        for (int i = 0; i < loadQueue.Count; i++)
         {
+            string currentScene = loadQueue[i];
             if (!sceneGOs.ContainsKey(currentScene))
             {
                 if (!sceneLinks.ContainsKey(currentScene))
@@ -180,6 +183,7 @@ public class FadeLoader : MonoBehaviour
                 // The new area starts hidden until LoadCoroutine switches to it.
                 sceneGOs.Add(currentScene, GameObject.Find(currentScene));
                 sceneGOs[currentScene].SetActive(false);
+                i = -1;
             }
         }
 
@@ -201,16 +205,17 @@ public class FadeLoader : MonoBehaviour
         fadeInDuration = fadeIn;
         // A second Load during a transition restarts the fade from the beginning.
         if (isLoading)
-            fl.StopAllCoroutines();
-        fl.StartCoroutine(LoadCoroutine());
+            fl.StopCoroutine(loading);
+        fl.StartCoroutine(loading = LoadCoroutine());
     }
 
     public static void HardLoad(string scene, Vector2 newPos, float fadeOut, float fadeIn)
     {
-        // Forces the target to the front of the queue and starts a pass at once, so the scene need
-        // not be a linked neighbour.
+        // Forces the target to the front of the queue and starts a pass at once (or leaves it to the
+        // running one), so the scene need not be a linked neighbour.
         Preload(scene, 0);
-        fl.StartCoroutine(PreloadCoroutine());
+        if (!isPreloading)
+            fl.StartCoroutine(PreloadCoroutine());
         Load(scene, newPos, fadeOut, fadeIn);
     }
 
@@ -349,7 +354,7 @@ public class FadeLoader : MonoBehaviour
     {
         foreach(Trigger t in sceneRefreshTriggers)
         {
-            if (t.isVisual)
+            if (t && t.isVisual)
                 t.enabled = true;
 
             if (t)
@@ -363,7 +368,7 @@ public class FadeLoader : MonoBehaviour
     {
         foreach (Trigger t in screenRefreshTriggers)
         {
-            if (t.isVisual)
+            if (t && t.isVisual)
                 t.enabled = true;
 
             if(t)
@@ -394,6 +399,8 @@ public class FadeLoader : MonoBehaviour
         loadQueue.Clear();
         sceneRefreshTriggers.Clear();
         screenRefreshTriggers.Clear();
+        isPreloading = false;
+        isLoading = false;
         GameMaster.frameActivators.Clear();
         CameraMovement.onScreenTransition = null;
         MindDoor.openedDoors = string.Empty;

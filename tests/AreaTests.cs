@@ -95,12 +95,33 @@ public class AreaTests
 	{
 		TwoAreas();
 		GameObject area1 = GameObject.Find(Scenes.FirstArea);
+		RevealTrigger wall = TriggerTests.On(TriggerTests.Trig<RevealTrigger>("Fake Wall", 5, 1, TriggerRefresh.OnScreenChange, typeof(SpriteRenderer)));
+		Host.Frames(1);
+		Play.Visit(NewPlayer.p, 5);
+		Assert.False(wall.enabled);
 		FadeLoader.HardLoad("Area3", new Vector2(2, 0.9f), 0.2f, 0.2f);
 		Host.Seconds(2);
 		Assert.Equal("Area3", FadeLoader.activeScene);
 		Assert.True(GameObject.Find("Area3"));
 		Assert.True(area1 == null);
 		Assert.Equal(2, Play.Pos(NewPlayer.p).x, 1);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void ASecondHardLoadDuringAPreloadPassReachesItsArea()
+	{
+		TwoAreas();
+		FadeLoader.HardLoad("Area3", new Vector2(2, 0.9f), 0.2f, 0.2f);
+		Host.Frames(2);
+		// The pass is still loading Area3, and has dropped Area2, which was no longer queued.
+		FadeLoader.HardLoad("Area2", new Vector2(-5, 0.9f), 0.2f, 0.2f);
+		Host.Seconds(3);
+		Assert.Equal("Area2", FadeLoader.activeScene);
+		Assert.Equal(-5, Play.Pos(NewPlayer.p).x, 1);
+		Assert.False(NewPlayer.p.disabled);
+		Assert.Equal(0, FadeLoader.fl.fader.color.a);
+		Assert.Null(GameObject.Find("Area3"));
 		Play.NoErrors();
 	}
 
@@ -116,6 +137,9 @@ public class AreaTests
 		Assert.False(screen.gameObject.activeSelf || scene.gameObject.activeSelf);
 		MindDoor.openedDoors = "deb";
 		PlayerStats.inDialogue = true;
+		// Restarted while a HardLoad's preload pass and fade are running.
+		FadeLoader.HardLoad("Area3", new Vector2(2, 0.9f), 0.2f, 0.2f);
+		Host.Frames(1);
 		FadeLoader.RestartAll();
 		Host.Frames(1);
 		Assert.Equal(Scenes.Menu, Play.Scene());
@@ -127,6 +151,7 @@ public class AreaTests
 		Host.Seconds(3);
 		Assert.Equal(Scenes.FirstArea, FadeLoader.activeScene);
 		Assert.True(NewPlayer.p);
+		Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName("Area2").isLoaded);
 		// The old run's triggers are not kept for the next refresh.
 		foreach (string list in new[] { "sceneRefreshTriggers", "screenRefreshTriggers" })
 			Assert.DoesNotContain(Play.Field<List<Trigger>>(FadeLoader.fl, list), t => !t);
