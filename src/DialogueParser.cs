@@ -49,9 +49,12 @@ public class DialogueParser : MonoBehaviour {
 			}
 		}
 		if (!shouldEnterDialogue) {
-			// No usable block: the count is stepped back one and the search repeats.
-			PlayerStats.Instance.IncTalk(filePath, -1);
-			EnterDialogue(enterSound);
+			// No usable block: the count is stepped back one and the search repeats. At 0 no talk
+			// starts, so a first block that needs an item waits for it.
+			if (PlayerStats.Instance.GetTalk(filePath) > 0) {
+				PlayerStats.Instance.IncTalk(filePath, -1);
+				EnterDialogue(enterSound);
+			}
 		} else {
 			PlayerStats.inDialogue = true;
 			DialogueHandler.currentDialogue = this;
@@ -160,6 +163,11 @@ public class DialogueParser : MonoBehaviour {
 	}
 
 	public void SelectChoice (int c) {
+		// A line with no choices ends the talk on confirm.
+		if (choicePaths.Count == 0) {
+			EndDialogue();
+			return;
+		}
 		for (int i = 0; i < dialogue.Length; i++) {
 			// Jumps to the first line starting with "path::"; if there is none, nothing happens.
 			if (dialogue[i].StartsWith(choicePaths[c] + "::")) {

@@ -5,11 +5,11 @@ using Xunit;
 
 public class DialogueTests
 {
-	public static DialogueTrigger Npc(string name, float x, float range)
+	public static DialogueTrigger Npc(string name, float x, float range, string file = "Guide")
 	{
 		GameObject npc = Scenes.Make(name, GameObject.Find("Layer"), typeof(DialogueTrigger));
 		npc.transform.position = new Vector3(x, 1, 0);
-		npc.GetComponent<DialogueParser>().filePath = "Guide";
+		npc.GetComponent<DialogueParser>().filePath = file;
 		npc.GetComponent<DialogueTrigger>().range = range;
 		Host.Frames(1);
 		return npc.GetComponent<DialogueTrigger>();
@@ -81,6 +81,27 @@ public class DialogueTests
 		Host.Seconds(2);
 		Assert.Equal("\"Come back when you have the map.\"", Say());
 		Assert.Equal(2, PlayerStats.Instance.GetTalk("Guide"));
+	}
+
+	[Fact]
+	public void AFirstTalkThatNeedsAnItemWaitsForItAndALineWithoutChoicesEndsOnConfirm()
+	{
+		Play.Area();
+		Host.RegisterResource("Dialogues/Keeper", new TextAsset("Keeper\nstart1::\n//need key\nThe door is yours."));
+		Npc("Keeper", 1, 2, "Keeper");
+		Host.Press(KeyCode.Space);
+		Assert.False(PlayerStats.inDialogue);
+		Assert.Equal(0, PlayerStats.Instance.GetTalk("Keeper"));
+
+		PlayerStats.Instance.AddItem("quiet_key");
+		Host.Frames(1);
+		Host.Press(KeyCode.Space);
+		Assert.True(PlayerStats.inDialogue);
+		Host.Seconds(1);
+		Assert.Equal("\"The door is yours.\"", Say());
+		Host.Press(KeyCode.Space);
+		Assert.False(PlayerStats.inDialogue);
+		Play.NoErrors();
 	}
 
 	[Fact]
