@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine.SceneManagement;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Save slot for items, conversation progress, triggered world events and card state, serialised as
@@ -141,7 +142,7 @@ public class PlayerStats : MonoBehaviour {
         if (!Instance) return;
         // Triggers are keyed by their scene's build index and position, "3/12.5/-4", so two triggers at
         // the same spot in one scene share a key.
-        string index = t.gameObject.scene.buildIndex + "/" + t.transform.position.x + "/" + t.transform.position.y;
+        string index = t.gameObject.scene.buildIndex + "/" + t.transform.position.x.ToString(CultureInfo.InvariantCulture) + "/" + t.transform.position.y.ToString(CultureInfo.InvariantCulture);
 
         // The first call records the key; a repeat call hides a non-visual trigger instead.
         if (!Instance.activatedSceneTriggers.Contains(index)) Instance.activatedSceneTriggers.Add(index);
@@ -151,7 +152,7 @@ public class PlayerStats : MonoBehaviour {
     static public bool FindTrigger(Trigger t) {
         if (!Instance) return false;
         if (Instance.activatedSceneTriggers.Count < 1) return false;
-        string index = t.gameObject.scene.buildIndex + "/" + t.transform.position.x + "/" + t.transform.position.y;
+        string index = t.gameObject.scene.buildIndex + "/" + t.transform.position.x.ToString(CultureInfo.InvariantCulture) + "/" + t.transform.position.y.ToString(CultureInfo.InvariantCulture);
         return Instance.activatedSceneTriggers.Contains(index);
     }
 
@@ -161,8 +162,8 @@ public class PlayerStats : MonoBehaviour {
 
         // Scene index and player position form the last section, "index,x,y".
         string saveData = string.Join(",", new string[]{ SceneManager.GetSceneByName(FadeLoader.activeScene).buildIndex.ToString(),
-            NewPlayer.p.transform.position.x.ToString(),
-            NewPlayer.p.transform.position.y.ToString() //"Active Scene/Spawn X/Spawn Y"
+            NewPlayer.p.transform.position.x.ToString(CultureInfo.InvariantCulture),
+            NewPlayer.p.transform.position.y.ToString(CultureInfo.InvariantCulture) //"Active Scene/Spawn X/Spawn Y"
         });
 
         // Section order is cards|inventory|talk|triggers|scene, and Load reads them by that
@@ -233,7 +234,7 @@ public class PlayerStats : MonoBehaviour {
         foreach (ComaCard i in GameMaster.gm.comaCards) {
             if (!i.owned) {
                 // An unowned card stores "id/scene/x/y/targetType"; an owned one only "!id".
-                holding.Add(i.id.ToString() + "/" + i.sceneIndex.ToString() + "/" + i.position.x.ToString() + "/" + i.position.y.ToString() + "/" + i.targetType);
+                holding.Add(i.id.ToString() + "/" + i.sceneIndex.ToString() + "/" + i.position.x.ToString(CultureInfo.InvariantCulture) + "/" + i.position.y.ToString(CultureInfo.InvariantCulture) + "/" + i.targetType);
             }
             else {
                 holding.Add("!" + i.id.ToString());
@@ -307,9 +308,9 @@ public class PlayerStats : MonoBehaviour {
         // Bad numbers fall back to 0 instead of throwing.
         i = Int32.TryParse(strings[0], out i) ? i : 0;          //Returns the default for "i", 0, if there is an issue parsing
         float x = 0;                                                // Ex: "int.Parse(strings[0])" WILL crash the game if you messed with
-        x = float.TryParse(strings[1], out x) ? x : 0;            //  the file. You need to use something more robust:
+        x = float.TryParse(strings[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) ? x : 0;            //  the file. You need to use something more robust:
         float y = 0;                                                //  Source: https://msdn.microsoft.com/en-us/library/system.int32.tryparse(v=vs.110).aspx
-        y = float.TryParse(strings[2], out y) ? y : 0;
+        y = float.TryParse(strings[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y) ? y : 0;
 
         FadeLoader.HardLoad(SceneManager.GetSceneByBuildIndex(i).name, new Vector2(x,y), 1, 1);
 
@@ -336,9 +337,9 @@ public class PlayerStats : MonoBehaviour {
                 int si = 0;
                 si = Int32.TryParse(foundCards[1], out si) ? si : 0;
                 float x = 0;
-                x = float.TryParse(foundCards[2], out x) ? x : 0;
+                x = float.TryParse(foundCards[2], NumberStyles.Float, CultureInfo.InvariantCulture, out x) ? x : 0;
                 float y = 0;
-                y = float.TryParse(foundCards[3], out y) ? y : 0;
+                y = float.TryParse(foundCards[3], NumberStyles.Float, CultureInfo.InvariantCulture, out y) ? y : 0;
 
                 GameMaster.gm.comaCards[id].owned = false;
                 GameMaster.gm.comaCards[id].sceneIndex = si;

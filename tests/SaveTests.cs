@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using StandIn;
 using UnityEngine;
@@ -25,6 +26,15 @@ public class SaveTests
 	[Fact]
 	public void J08_SaveWritesTheSlotAndLoadPutsItAllBack()
 	{
+		// A player whose system writes decimals with a comma gets the same file.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try { SaveAndLoad(); }
+		finally { CultureInfo.CurrentCulture = culture; }
+	}
+
+	static void SaveAndLoad()
+	{
 		NewPlayer p = AreaWithCards();
 		Bird bird = ItemTests.MakeBird(new Vector3(6, 2, 0));
 		Host.Frames(1);
@@ -36,9 +46,10 @@ public class SaveTests
 		stats.IncTalk("Shy", 1);
 		List<string> triggers = Play.Field<List<string>>(stats, "activatedSceneTriggers");
 		triggers.Add("2/1/1");
-		p.Teleport(new Vector3(5, 0.9f, 0));
+		GameMaster.gm.comaCards[1].position = new Vector2(1.5f, 2);
+		p.Teleport(new Vector3(5.5f, 0.9f, 0));
 		PlayerStats.Save();
-		Assert.Equal("0/0/0/0/,1/0/0/0/,!2|sword,bird|Guide:2,|2/1/1|2,5,0.9", File.ReadAllText(Path.Combine(Application.dataPath, "data.sav")));
+		Assert.Equal("0/0/0/0/,1/0/1.5/2/,!2|sword,bird|Guide:2,|2/1/1|2,5.5,0.9", File.ReadAllText(Path.Combine(Application.dataPath, "data.sav")));
 
 		GameMaster.gm.comaCards[2].owned = false;
 		stats.inventory.Clear();
@@ -48,13 +59,14 @@ public class SaveTests
 		PlayerStats.Load();
 		Assert.True(GameMaster.gm.comaCards[2].owned);
 		Assert.False(GameMaster.gm.comaCards[0].owned);
+		Assert.Equal(new Vector2(1.5f, 2), GameMaster.gm.comaCards[1].position);
 		Assert.Equal(new[] { "sword", "bird" }, stats.inventory);
 		Assert.True(p.hasSword);
 		Assert.True(bird.free);
 		Assert.Equal(2, stats.GetTalk("Guide"));
 		Assert.Equal(new[] { "2/1/1" }, Play.Field<List<string>>(stats, "activatedSceneTriggers"));
 		Host.Seconds(3);
-		Assert.Equal(5, Play.Pos(p).x, 2);
+		Assert.Equal(5.5f, Play.Pos(p).x, 2);
 		Assert.Equal(Scenes.FirstArea, FadeLoader.activeScene);
 		Play.NoErrors();
 	}
