@@ -60,7 +60,7 @@ public class ChainNode : PhysicsBase
 		{
 			// Clears upward velocity but keeps a fall, so grabbing never launches the player
 			// upward.
-			p.velocity.y = Mathf.Max(0, p.velocity.y);
+			p.velocity.y = Mathf.Min(0, p.velocity.y);
 			p.Teleport(transform.position);
 
 			p.tether = transform;

@@ -54,6 +54,20 @@ public class ChainTests
 		p.Teleport(node.position + new Vector3(0, -0.5f, 0));
 		Host.Frames(3);
 		Assert.Same(node, p.tether);
+
+		// Grabbing on the way up doesn't carry the player on past the rope's hold.
+		Host.Press(KeyCode.Z);
+		Host.Seconds(0.6f);
+		p.Teleport(node.position + new Vector3(0, -0.5f, 0));
+		p.velocity = new Vector2(0, 0.3f);
+		float top = 0;
+		for (int i = 0; i < 30; i++)
+		{
+			Host.Frames(1);
+			top = Mathf.Max(top, Play.Pos(p).y);
+		}
+		Assert.Same(node, p.tether);
+		Assert.True(top < 5.1f, "top " + top);
 		Play.NoErrors();
 	}
 
