@@ -58,6 +58,7 @@ public class Chain : MonoBehaviour {
 		player.GetComponent<NewPlayer> ().onTether = true;
 
 		for (int i = 0; i < allNodes.Count; i++) {
+			allNodes [i].RemoveAllTethers ();
 			if (i < nodeIndex) {
 				leftChain.Add (allNodes [i]);
 			} else {
