@@ -95,7 +95,7 @@ public class Raycaster
             // Layer 9 is treated as one-way platforms. Ground casts see them only while not moving
             // up, or after a real platform contact, so the object can jump up through them.
             if (prevOrigin.y >= origin.y || canCollideWithPlatform)                               //If approaching downward and platform layer (4/9) is within the Mask, include platform layer
-                m = mask + (1 << 9);                                                              //Additional checks are for allowing object to smoothly come off of a platform (handling later in code)
+                m = mask | (1 << 9);                                                              //Additional checks are for allowing object to smoothly come off of a platform (handling later in code)
             else                                                                                  
                 m = mask;                                                                         
         }
