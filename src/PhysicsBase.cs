@@ -346,8 +346,9 @@ public class PhysicsBase : MonoBehaviour
             for(int i = 0; i < raycasters.Count; i++)               
             {
                 // groundNormal is rebuilt during these passes, so rays tilt with the ground found
-                // in earlier casts of the same query.
-                Quaternion q = Quaternion.Euler(0, 0, Mathf.Atan2(groundNormal.y, groundNormal.x) * Mathf.Rad2Deg);           
+                // in earlier casts of the same query. The -90 turns the normal's angle into a tilt
+                // from upright, and no ground found leaves the rays upright.
+                Quaternion q = groundNormal == Vector2.zero ? Quaternion.identity : Quaternion.Euler(0, 0, Mathf.Atan2(groundNormal.y, groundNormal.x) * Mathf.Rad2Deg - 90);           
 
                 Vector2 dir = followSlope ? (Vector2)(q * raycasters[i].mainDirection) : raycasters[i].mainDirection;      
 

@@ -66,6 +66,25 @@ public class SurfaceTests
 	}
 
 	[Fact]
+	public void OnIceThePlayerSlidesUpToAWall()
+	{
+		NewPlayer p = Play.Area();
+		GameObject ice = Play.Box("Ice", new Vector2(10, 0.25f), new Vector2(10, 0.5f), "Ground");
+		Stepper slide = ice.AddComponent<Stepper>();
+		slide.slippery = true;
+		slide.jumpPoint = Scenes.Make("Lip", null).transform;
+		slide.jumpPoint.position = new Vector3(30, 1.4f, 0);
+		Play.Box("Wall", new Vector2(12, 2), new Vector2(1, 3), "Ground");
+		p.Teleport(new Vector3(8, 1.4f, 0));
+		Host.Frames(5);
+		p.velocity = new Vector2(0.1f, 0);
+		Host.Seconds(1);
+		Assert.Equal(11.1f, Play.Pos(p).x, 1);
+		Assert.Equal(1.4f, Play.Pos(p).y, 1);
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void ABouncePadThrowsThePlayerUpAndSquashesBack()
 	{
 		NewPlayer p = Play.Area();
