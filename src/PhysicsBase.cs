@@ -376,9 +376,12 @@ public class PhysicsBase : MonoBehaviour
 
                     if (pb) CollideWith(pb, hit.collider);                                                      //Collides with PhysicsBase object; active if pb was detected in last if/else if statement
 
-                    hit = raycasters[i].Raycast(pos + raycasters[i].mainOrigin, dir, (int)ignoreLayers);        //Check for collisions (besides the predefined ignore layers) (rightside)
-                    if (hit.collider == null) 
-                        continue;  
+                    hit = raycasters[i].Raycast(pos + raycasters[i].mainOrigin + n, dir, (int)ignoreLayers);    //Check for collisions (besides the predefined ignore layers) (rightside)
+                    if (hit.collider == null)
+                    {
+                        normalEffects[i] = Vector2.zero;
+                        continue;
+                    }
                 }
                 else
                 {                                                                                               //Checks to see if hit.collider has own object 
