@@ -30,6 +30,8 @@ public class AnimationTrigger : Trigger
 
     public override void OnEnable()
     {
+        // The first enable comes before Start.
+        anim = GetComponent<Animator>();
         p = GameObject.Find("Player").transform;
         hasBeenTriggered = false;
         // An already fired trigger jumps to the last frame of endingAnimation (normalized time 1)

@@ -12,6 +12,8 @@ public class RevealTrigger : Trigger
 
     public override void OnEnable()
     {
+        // The first enable comes before Start.
+        revealer = GetComponent<SpriteRenderer>();
         // Instances that are mid-reveal or already fired come back fully transparent instead of
         // replaying the fade.
         if ((revealing && revealer) || (refresh < TriggerRefresh.Persistent && PlayerStats.FindTrigger(this)))

@@ -87,6 +87,41 @@ public class TriggerTests
 	}
 
 	[Fact]
+	public void FiredPermanentTriggersShowTheirEndWhenTheirAreaIsBuiltAgain()
+	{
+		AnimationTrigger lamp = null;
+		RevealTrigger wall = null;
+		AreaTests.TwoAreas((name, root) =>
+		{
+			if (name != "Area2") return;
+			GameObject layer = root.transform.Find("Screen/Layer").gameObject;
+			lamp = Scenes.Make("Lamp", layer, typeof(Animator)).AddComponent<AnimationTrigger>();
+			lamp.transform.position = new Vector3(-12, 1, 0);
+			lamp.refresh = TriggerRefresh.Permanent;
+			wall = Scenes.Make("Fake Wall", layer, typeof(SpriteRenderer)).AddComponent<RevealTrigger>();
+			wall.transform.position = new Vector3(-14, 1, 0);
+			Scenes.Set(wall, "triggerRange", 1f);
+			wall.refresh = TriggerRefresh.Permanent;
+		});
+		NewPlayer.p.Teleport(new Vector3(9.5f, 0.9f, 0));
+		Host.Seconds(2);
+		lamp.TriggerAnimation();
+		Play.Visit(NewPlayer.p, -14);
+		Assert.True(lamp.GetComponent<Animator>().GetBool("Active"));
+
+		// Area3 is no neighbour of Area2, so Area2 is dropped and built anew on the way back.
+		FadeLoader.HardLoad("Area3", new Vector2(2, 0.9f), 0.2f, 0.2f);
+		Host.Seconds(2);
+		AnimationTrigger old = lamp;
+		FadeLoader.HardLoad("Area2", new Vector2(0, 0.9f), 0.2f, 0.2f);
+		Host.Seconds(2);
+		Assert.NotSame(old, lamp);
+		Assert.Equal("Animation", lamp.GetComponent<Animator>().state);
+		Assert.Equal(0, wall.GetComponent<SpriteRenderer>().color.a);
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void AnimationTriggersFireOnActionOrWhenCalledAndShowTheirEndOnReentry()
 	{
 		NewPlayer p = Play.Area();
