@@ -46,7 +46,7 @@ public class InputHandler : MonoBehaviour {
     private static Dictionary<Axis, string> axisBindings = new Dictionary<Axis, string>();
     private static Dictionary<Button, KeyCode> keyboardButtons = new Dictionary<Button, KeyCode>();
     private static Dictionary<Axis, string> keyboardAxes = new Dictionary<Axis, string>();
-    private static Dictionary<Axis, float> prevKeyboardAxes = new Dictionary<Axis, float>();
+    private static Dictionary<Axis, float> prevKeyboardAxes = new Dictionary<Axis, float> { { Axis.Vertical, 0 }, { Axis.Horizontal, 0 } };
 
     private static int touchAction;
     private static float touchMove;

@@ -49,6 +49,27 @@ public class InputTests
 	}
 }
 
+public class InputRuleTests
+{
+	[Fact]
+	public void TheKeyboardReadsAxisEdgesAtOnceAfterAGamepadThatWasThereAtStart()
+	{
+		Play.Fresh();
+		Host.SetJoysticks("Controller (Xbox One For Windows)");
+		Host.Boot(Scenes.FirstArea);
+		Host.Frames(1);
+		Assert.Equal(InputHandler.ControlType.Xbox, InputHandler.control);
+		int ups = 0;
+		Probe.Each(() => { if (InputHandler.GetAxis(Axis.Vertical, AxisState.Positive) == 1) ups++; });
+		Host.SetJoysticks();
+		Host.Hold(KeyCode.UpArrow);
+		Host.Seconds(2.1f);
+		Assert.Equal(InputHandler.ControlType.PC, InputHandler.control);
+		Assert.Equal(1, ups);
+		Play.NoErrors();
+	}
+}
+
 public class OldInputHandlerTests
 {
 	static void AreaWithOldInput()
