@@ -29,6 +29,7 @@ public class Stepper : MonoBehaviour {
     //Called via animation. I know it shouldn't be named that, but it serves my need. Sorry! It can also be called directly
     public void AdvanceSound(Soundtype t) {
         // Re-fetched here because this can be called before Start.
+        if (vols == null) Start();
         if (!sl) sl = StepperLibrary.sl;
         AudioClip soundToPlay;
 
