@@ -49,13 +49,13 @@ public class StepperLibrary : MonoBehaviour {
 		List<BoneFollower> bfList = new List<BoneFollower>();
 		List<GameObject> createdEmitter = new List<GameObject>();
 
-		bfList.Add(s.particlePrefab.GetComponent<BoneFollower>());
 		createdEmitter.Add(Instantiate(s.particlePrefab, NewPlayer.p.transform).gameObject);
+		bfList.Add(createdEmitter [0].GetComponent<BoneFollower>());
 		createdEmitter [0].name = s.name + " Emitter";
 
 		if (makeSlideEmitter) {
-			bfList.Add(s.slidePrefab.GetComponent<BoneFollower>());
 			createdEmitter.Add(Instantiate(s.slidePrefab, NewPlayer.p.transform).gameObject);
+			bfList.Add(createdEmitter [1].GetComponent<BoneFollower>());
 			createdEmitter [1].name = s.name + " Slide Emitter";
 		}
 

@@ -61,12 +61,13 @@ public static class Play
 	}
 
 	/// <summary>
-	/// Boots straight into the first area and waits out the intro, which holds the player and then
-	/// gives control back until its fade ends.
+	/// Boots straight into the first area, with any extra content, and waits out the intro, which
+	/// holds the player and then gives control back until its fade ends.
 	/// </summary>
-	public static NewPlayer Area()
+	public static NewPlayer Area(Action<string, GameObject> extra = null)
 	{
 		Fresh();
+		Scenes.Extra = extra;
 		Host.Boot(Scenes.FirstArea);
 		Host.Seconds(6.2f);
 		return NewPlayer.p;

@@ -39,7 +39,15 @@ public class SurfaceTests
 	[Fact]
 	public void ASlipperySurfaceFreesThePlayerPlaysTheSlideAndLaunchesAtItsJumpPoint()
 	{
-		NewPlayer p = Play.Area();
+		// The slide emitter's prefab carries its own BoneFollower.
+		Transform slidePrefab = null;
+		NewPlayer p = Play.Area((name, root) =>
+		{
+			slidePrefab = Host.Prefab("Slide Emitter", e => e.AddComponent<BoneFollower>()).transform;
+			GameObject.Find("StepperLibrary").GetComponent<StepperLibrary>().stepperPresets[0].slidePrefab = slidePrefab;
+		});
+		Assert.Equal("Base", p.transform.Find("Ground Slide Emitter").GetComponent<BoneFollower>().boneName);
+		Assert.Null(slidePrefab.GetComponent<BoneFollower>().boneName);
 		StepperLibrary.sl.stepperPresets[0].slideSound = Play.Clip("slide");
 		GameObject ice = Play.Box("Ice", new Vector2(10, 0.25f), new Vector2(10, 0.5f), "Ground");
 		Stepper slide = ice.AddComponent<Stepper>();
