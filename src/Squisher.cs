@@ -76,11 +76,12 @@ public class Squisher : Springer
             if ((pb.cols[c].gameObject.layer==LayerMask.NameToLayer("Ground") ||pb.cols[c].gameObject.layer==LayerMask.NameToLayer("Platform") ))
             {
                 Stepper s = pb.cols[c].GetComponent<Stepper>();
-                if (s && s.slippery)
+                if ((s && s.slippery) || launching)
                 {
                     // Within 1 unit of the jump point, friction is removed and the speed cap
-                    // raised once. Both are restored on leaving the point.
-                    if (((Vector2)transform.position-(Vector2)s.jumpPoint.position).sqrMagnitude<1)
+                    // raised once. Both are restored on the next ground away from the point,
+                    // slippery or not.
+                    if (s && s.slippery && ((Vector2)transform.position-(Vector2)s.jumpPoint.position).sqrMagnitude<1)
                     {
                         if (!launching)
                         {

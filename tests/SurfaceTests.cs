@@ -96,6 +96,37 @@ public class SurfaceTests
 	}
 
 	[Fact]
+	public void ASquisherLaunchedOffIceGetsItsLimitsBackOnPlainGround()
+	{
+		Play.Area();
+		GameObject ice = Play.Box("Ice", new Vector2(2, 0.25f), new Vector2(4, 0.5f), "Ground");
+		Stepper slide = ice.AddComponent<Stepper>();
+		slide.slippery = true;
+		slide.jumpPoint = Scenes.Make("Lip", null).transform;
+		slide.jumpPoint.position = new Vector3(3.5f, 1, 0);
+		GameObject sled = Scenes.Make("Sled", null);
+		sled.SetActive(false);
+		sled.transform.position = new Vector3(3, 1, 0);
+		PhysicsBase pb = sled.AddComponent<PhysicsBase>();
+		pb.mask = 1 << LayerMask.NameToLayer("Ground");
+		pb.maxSpeed = 5;
+		pb.maxFall = 15;
+		Squisher squish = sled.AddComponent<Squisher>();
+		Scenes.Set(squish, "squishObject", Scenes.Make("Art", sled).transform);
+		Scenes.Set(squish, "pb", pb);
+		sled.SetActive(true);
+		Host.Frames(1);
+		pb.velocity = new Vector2(0.1f, 0);
+		Host.Frames(3);
+		Assert.Equal(30, pb.maxSpeed);
+		Host.Seconds(2);
+		Assert.True(Play.Pos(pb).x > 4.5f);
+		Assert.Equal(5, pb.maxSpeed);
+		Assert.Equal(0.25f, pb.friction);
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void ABouncePadThrowsThePlayerUpAndSquashesBack()
 	{
 		NewPlayer p = Play.Area();
