@@ -37,9 +37,9 @@ public class PlayerAnimator : MonoBehaviour {
 	}
 
 	void HandleEvent(Spine.TrackEntry entry, Spine.Event e) {
-		// Every event is ignored unless a stepper is under the player, because the sounds and
-		// emitters come from the stepper's preset.
-		if (!pb.step) return;
+		// Without a stepper under the player only Attack and Clear Track 2 are handled, because the
+		// other events' sounds and emitters come from the stepper's preset.
+		if (!pb.step && e.Data.Name != "Attack" && e.Data.Name != "Clear Track 2") return;
 		if (e.Data.Name == "Footstep") {
 			pb.step.AdvanceSound(Soundtype.step);
 			StepEmit(Random.Range(5, 8));

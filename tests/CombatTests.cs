@@ -86,6 +86,23 @@ public class CombatTests
 	}
 
 	[Fact]
+	public void ASwingOverGroundWithNoSurfaceStillSoundsAndClearsItsTrack()
+	{
+		NewPlayer p = Swordsman();
+		Play.Box("Rock", new Vector2(-10, 0.5f), new Vector2(4, 1), "Ground");
+		Play.Visit(p, -10, 5);
+		Assert.Null(p.step);
+		Host.Press(KeyCode.X);
+		var spine = p.GetComponentInChildren<Spine.Unity.SkeletonAnimation>();
+		Assert.NotNull(spine.state.GetCurrent(2));
+		spine.state.FireEvent("Attack");
+		Assert.True(Play.Sounding("blank"));
+		spine.state.FireEvent("Clear Track 2");
+		Assert.Null(spine.state.GetCurrent(2));
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void AnUpSwingNeedsUpHeldWhileStandingStill()
 	{
 		NewPlayer p = Swordsman();
