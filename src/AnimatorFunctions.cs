@@ -83,6 +83,6 @@ public class AnimatorFunctions : MonoBehaviour
 
 	void ActivateObject()
 	{
-		activateObject.SetActive(false);
+		activateObject.SetActive(true);
 	}
 }

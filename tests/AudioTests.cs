@@ -47,6 +47,7 @@ public class AudioTests
 		Play.Area();
 		GameObject prop = Scenes.Make("Prop", null, typeof(MeshRenderer), typeof(ParticleSystem));
 		GameObject child = Scenes.Make("Thing", prop);
+		child.SetActive(false);
 		prop.SetActive(false);
 		AnimatorFunctions af = prop.AddComponent<AnimatorFunctions>();
 		Scenes.Set(af, "audioClip1", Play.Clip("clip", 5));
@@ -68,7 +69,7 @@ public class AudioTests
 		Host.AnimationEvent(prop, "EmitParticles");
 		Host.AnimationEvent(prop, "ActivateObject");
 		Assert.Equal(4, prop.GetComponent<ParticleSystem>().particleCount);
-		Assert.False(child.activeSelf);
+		Assert.True(child.activeSelf);
 		Play.NoErrors();
 	}
 }
