@@ -404,6 +404,7 @@ public class FadeLoader : MonoBehaviour
         GameMaster.frameActivators.Clear();
         CameraMovement.onScreenTransition = null;
         MindDoor.openedDoors = string.Empty;
+        LevelIntro.isIntro = false;
         PlayerStats.inDialogue = false;
 
         GameObject[] objects = GameObject.FindObjectsOfType<GameObject>();

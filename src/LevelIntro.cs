@@ -34,7 +34,7 @@ public class LevelIntro : Trigger
     /// Static, so only one intro plays at a time across all instances, and activations during one
     /// are dropped.
     /// </summary>
-    private static bool isIntro;
+    public static bool isIntro;
 
     float w;
     float finalX;

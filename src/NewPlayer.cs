@@ -145,6 +145,7 @@ public class NewPlayer : Attackable
 			DontDestroyOnLoad(this);
 			p = this;
 		} else {
+			FadeLoader.fl.onLoad -= GetBloomPresets;
 			Destroy(this.gameObject);
 		}
 
@@ -396,7 +397,7 @@ public class NewPlayer : Attackable
 				float maxAngle = 0;
 				for (int i = 0; i < colNormals.Count; i++) {
 					for (int a = 0; a < colNormals.Count; a++) {
-						maxAngle = Mathf.Max(maxAngle, Mathf.Abs(Mathf.Atan2(colNormals[i].y, colNormals[i].x) - Mathf.Atan2(colNormals[a].y, colNormals[a].x)));
+						maxAngle = Mathf.Max(maxAngle, Mathf.Abs(Mathf.DeltaAngle(Mathf.Atan2(colNormals[i].y, colNormals[i].x) * Mathf.Rad2Deg, Mathf.Atan2(colNormals[a].y, colNormals[a].x) * Mathf.Rad2Deg)) * Mathf.Deg2Rad);
 						if (maxAngle > Mathf.PI / 4) {
 							PlayerJump();
 							return;

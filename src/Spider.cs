@@ -90,7 +90,7 @@ public class Spider : EnemyBase {
 	protected override void TriggerLeft () {
 		ScreenBox b = CameraMovement.c.active;
 
-		if (transform.position.x <= b.transform.position.x - b.width / 2f) {
+		if (transform.position.x <= b.center.x - b.width / 2f) {
 			SetProbe (Probe.Type.Left, false);
 			return;
 		}
@@ -99,7 +99,7 @@ public class Spider : EnemyBase {
 	protected override void TriggerRight () {
 		ScreenBox b = CameraMovement.c.active;
 
-		if (transform.position.x >= b.transform.position.x + b.width / 2f) {
+		if (transform.position.x >= b.center.x + b.width / 2f) {
 			SetProbe (Probe.Type.Right, false);
 			return;
 		}

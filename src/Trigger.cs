@@ -45,7 +45,8 @@ public class Trigger : MonoBehaviour
         interact.transform.position = transform.position + (Vector3)interactOffset;
         interact.transform.parent = GetComponentInParent<ScreenBox>().transform;
         HideInteract();
-        // Hides the icon on screen transitions. OnDestroy unsubscribes only when an icon exists.
+        // Hides the icon on screen transitions. OnDestroy unsubscribes whenever an icon was made,
+        // even one destroyed first.
         CameraMovement.onScreenTransition += HideInteract;
     }
     
@@ -125,7 +126,7 @@ public class Trigger : MonoBehaviour
 
     private void OnDestroy()
     {
-        if(interact)
+        if(!ReferenceEquals(interact, null))
         {
             CameraMovement.onScreenTransition -= HideInteract;
         }
