@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -104,7 +105,7 @@ public class DialogueParser : MonoBehaviour {
 				dt.automatic = command.Contains("true");
             } else if (command.StartsWith("radius")) {
                 float range;
-                float.TryParse(command.Substring(7), out range);
+                float.TryParse(command.Substring(7), NumberStyles.Float, CultureInfo.InvariantCulture, out range);
                 // Range is stored squared; an unparsable radius leaves it at 0.
                 dt.range = range * range;
             } else if (command.Equals("end")) {

@@ -86,9 +86,15 @@ public class DialogueTests
 	[Fact]
 	public void AFirstTalkThatNeedsAnItemWaitsForItAndALineWithoutChoicesEndsOnConfirm()
 	{
+		// The script's numbers read the same where a comma separates decimals.
+		Play.WithCommaDecimals(TalkToTheKeeper);
+	}
+
+	static void TalkToTheKeeper()
+	{
 		Play.Area();
-		Host.RegisterResource("Dialogues/Keeper", new TextAsset("Keeper\nstart1::\n//need key\nThe door is yours."));
-		Npc("Keeper", 1, 2, "Keeper");
+		Host.RegisterResource("Dialogues/Keeper", new TextAsset("Keeper\nstart1::\n//need key\n//radius 1.5\nThe door is yours."));
+		DialogueTrigger npc = Npc("Keeper", 1, 2, "Keeper");
 		Host.Press(KeyCode.Space);
 		Assert.False(PlayerStats.inDialogue);
 		Assert.Equal(0, PlayerStats.Instance.GetTalk("Keeper"));
@@ -97,6 +103,7 @@ public class DialogueTests
 		Host.Frames(1);
 		Host.Press(KeyCode.Space);
 		Assert.True(PlayerStats.inDialogue);
+		Assert.Equal(2.25f, npc.range);
 		Host.Seconds(1);
 		Assert.Equal("\"The door is yours.\"", Say());
 		Host.Press(KeyCode.Space);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
@@ -71,6 +72,15 @@ public static class Play
 		Host.Boot(Scenes.FirstArea);
 		Host.Seconds(6.2f);
 		return NewPlayer.p;
+	}
+
+	/// <summary>Runs a test's steps on a system that writes decimals with a comma.</summary>
+	public static void WithCommaDecimals(Action steps)
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try { steps(); }
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
 	public static Vector3 Pos(Component c) { return c.transform.position; }

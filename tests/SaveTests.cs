@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using StandIn;
 using UnityEngine;
@@ -27,10 +26,7 @@ public class SaveTests
 	public void J08_SaveWritesTheSlotAndLoadPutsItAllBack()
 	{
 		// A player whose system writes decimals with a comma gets the same file.
-		CultureInfo culture = CultureInfo.CurrentCulture;
-		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-		try { SaveAndLoad(); }
-		finally { CultureInfo.CurrentCulture = culture; }
+		Play.WithCommaDecimals(SaveAndLoad);
 	}
 
 	static void SaveAndLoad()
