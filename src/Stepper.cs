@@ -28,7 +28,8 @@ public class Stepper : MonoBehaviour {
 
     //Called via animation. I know it shouldn't be named that, but it serves my need. Sorry! It can also be called directly
     public void AdvanceSound(Soundtype t) {
-        // Re-fetched here because this can be called before Start.
+        // Start's work is done here when this is called first, and the library fetched again if
+        // it was missing then.
         if (vols == null) Start();
         if (!sl) sl = StepperLibrary.sl;
         AudioClip soundToPlay;
