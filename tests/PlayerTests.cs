@@ -57,13 +57,10 @@ public class PlayerRuleTests
 
 		// A body that collides with every layer lands on a platform too.
 		Play.Box("Ledge", new Vector2(-10, 2), new Vector2(3, 0.2f), "Platform");
-		GameObject crate = Scenes.Make("Crate", null);
-		crate.SetActive(false);
-		crate.transform.position = new Vector3(-10, 4, 0);
-		PhysicsBase pb = crate.AddComponent<PhysicsBase>();
+		PhysicsBase pb = Play.Prop<PhysicsBase>("Crate", new Vector2(-10, 4));
 		pb.mask = -1;
 		pb.maxFall = 15;
-		crate.SetActive(true);
+		pb.gameObject.SetActive(true);
 		Host.Seconds(1);
 		Assert.Equal(2.6f, Play.Pos(pb).y, 1);
 		Play.NoErrors();
