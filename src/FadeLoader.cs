@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.SceneManagement;
 
 /// <summary>
@@ -323,9 +324,10 @@ public class FadeLoader : MonoBehaviour
     public void BorrowFromCamera(CameraMovement cam) {
         Transform camComponents = cam.transform.Find("Canvas");
         // Moves the camera canvas's children onto this persistent canvas, keeping their world
-        // placement, so they survive the camera changing.
+        // placement, so they survive the camera changing. The children are listed first, because
+        // each move shifts the rest.
         if (camComponents) {
-            foreach(Transform t in camComponents) {
+            foreach(Transform t in camComponents.Cast<Transform>().ToList()) {
                 borrowedItems.Add(t);
                 t.SetParent(canvas, true);
             }

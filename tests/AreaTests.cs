@@ -31,7 +31,9 @@ public class AreaTests
 		Play.Fresh();
 		Scenes.Extra = (name, root) =>
 		{
-			Scenes.Make("Vignette", Scenes.Make("Canvas", root.transform.Find("Main Camera").gameObject));
+			GameObject canvas = Scenes.Make("Canvas", root.transform.Find("Main Camera").gameObject);
+			Scenes.Make("Vignette", canvas);
+			Scenes.Make("Grain", canvas);
 			if (name == Scenes.FirstArea) Link(root, 10, "Area2", new Vector2(-5, 0.9f));
 			if (name == "Area2")
 			{
@@ -58,6 +60,7 @@ public class AreaTests
 		CameraMovement first = CameraMovement.c;
 		GameObject area1 = GameObject.Find(Scenes.FirstArea);
 		Assert.Equal(FadeLoader.fl.canvas, GameObject.Find("Vignette").transform.parent);
+		Assert.Equal(FadeLoader.fl.canvas, GameObject.Find("Grain").transform.parent);
 		AudioOneShot once = Add<AudioOneShot>(GameObject.Find("Layer"), "Chirp", new Vector2(5, 1));
 		Scenes.Set(once, "triggerRange", 1.5f);
 		p.Teleport(new Vector3(5, 0.9f, 0));
