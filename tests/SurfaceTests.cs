@@ -6,6 +6,15 @@ using Xunit;
 
 public class SurfaceTests
 {
+	/// <summary>A slippery surface on the ground, centred at x, with the jump point at its lip.</summary>
+	static Stepper Ice(float x, float width, Vector3 lip)
+	{
+		Stepper ice = Play.Box("Ice", new Vector2(x, 0.25f), new Vector2(width, 0.5f), "Ground").AddComponent<Stepper>();
+		ice.slippery = true;
+		ice.jumpPoint = Scenes.Make("Lip", null).transform;
+		ice.jumpPoint.position = lip;
+		return ice;
+	}
 
 	[Fact]
 	public void J19_StepsSoundAndRaiseDustFromTheSurfacesPreset()
@@ -49,11 +58,7 @@ public class SurfaceTests
 		Assert.Equal("Base", p.transform.Find("Ground Slide Emitter").GetComponent<BoneFollower>().boneName);
 		Assert.Null(slidePrefab.GetComponent<BoneFollower>().boneName);
 		StepperLibrary.sl.stepperPresets[0].slideSound = Play.Clip("slide");
-		GameObject ice = Play.Box("Ice", new Vector2(10, 0.25f), new Vector2(10, 0.5f), "Ground");
-		Stepper slide = ice.AddComponent<Stepper>();
-		slide.slippery = true;
-		slide.jumpPoint = Scenes.Make("Lip", null).transform;
-		slide.jumpPoint.position = new Vector3(13, 1.4f, 0);
+		Stepper slide = Ice(10, 10, new Vector3(13, 1.4f, 0));
 		p.Teleport(new Vector3(6, 1.4f, 0));
 		Host.Frames(5);
 		Assert.Same(slide, p.step);
@@ -80,11 +85,7 @@ public class SurfaceTests
 	public void OnIceThePlayerSlidesUpToAWall()
 	{
 		NewPlayer p = Play.Area();
-		GameObject ice = Play.Box("Ice", new Vector2(10, 0.25f), new Vector2(10, 0.5f), "Ground");
-		Stepper slide = ice.AddComponent<Stepper>();
-		slide.slippery = true;
-		slide.jumpPoint = Scenes.Make("Lip", null).transform;
-		slide.jumpPoint.position = new Vector3(30, 1.4f, 0);
+		Ice(10, 10, new Vector3(30, 1.4f, 0));
 		Play.Box("Wall", new Vector2(12, 2), new Vector2(1, 3), "Ground");
 		p.Teleport(new Vector3(8, 1.4f, 0));
 		Host.Frames(5);
@@ -99,11 +100,7 @@ public class SurfaceTests
 	public void ASquisherLaunchedOffIceGetsItsLimitsBackOnPlainGround()
 	{
 		Play.Area();
-		GameObject ice = Play.Box("Ice", new Vector2(2, 0.25f), new Vector2(4, 0.5f), "Ground");
-		Stepper slide = ice.AddComponent<Stepper>();
-		slide.slippery = true;
-		slide.jumpPoint = Scenes.Make("Lip", null).transform;
-		slide.jumpPoint.position = new Vector3(3.5f, 1, 0);
+		Ice(2, 4, new Vector3(3.5f, 1, 0));
 		PhysicsBase pb = Play.Prop<PhysicsBase>("Sled", new Vector2(3, 1));
 		pb.mask = 1 << LayerMask.NameToLayer("Ground");
 		pb.maxSpeed = 5;
