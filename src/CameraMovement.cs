@@ -105,8 +105,7 @@ public class CameraMovement : MonoBehaviour
 	}
 	void SetCamPos(Vector3 pos)
 	{
-		Vector3 tmp = transform.position;
-		transform.position = new Vector3(pos.x, pos.y, tmp.z);
+		transform.position = new Vector3(pos.x, pos.y, transform.position.z);
     }
 	void MoveCamera(bool lerp = true)
 	{

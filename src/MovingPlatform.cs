@@ -147,12 +147,10 @@ public class MovingPlatform : Springer
 		// smoothing.
 		box.offset = defaultOffset + (Vector2)(nextPos - transform.position);
 
-		Transform l = leftGear;
-		l.localEulerAngles = leftGear.localEulerAngles = new Vector3(0, 0, 
+		leftGear.localEulerAngles = new Vector3(0, 0, 
 			leftGear.localEulerAngles.z + (leftGear.position.y-lPrevY) / gearSize * 360);
 
-		Transform r = rightGear;
-		r.localEulerAngles = rightGear.localEulerAngles = new Vector3(0, 0, 
+		rightGear.localEulerAngles = new Vector3(0, 0, 
 			rightGear.localEulerAngles.z + (rPrevY-rightGear.position.y) / gearSize * 360);
 	}
 
