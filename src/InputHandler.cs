@@ -304,9 +304,9 @@ public class InputHandler : MonoBehaviour {
                 break;
             }
         } else {
-            // Axis 0 is inverted on gamepads, so Positive and Negative swap to match the flipped
-            // sign.
-            int invert = (int)a == 0 ? -1 : 1;
+            // The vertical axis is inverted on gamepads, so Positive and Negative swap to match the
+            // flipped sign.
+            int invert = a == Axis.Vertical ? -1 : 1;
 
             if (invert < 0) {
                 if (s == AxisState.Positive)
@@ -375,7 +375,7 @@ public class InputHandler : MonoBehaviour {
         switch (state) {
         case AxisState.State:
             // State returns the raw value with no dead zone, unlike GetAxis.
-            return (float)gV.GetValue (currentGamepad);
+            return current;
         case AxisState.Positive:
             return current > deadzone && prev <= deadzone ? 1 : 0;
         case AxisState.Negative:

@@ -24,8 +24,7 @@ public enum AxisState
 }
 
 /// <summary>
-/// Vertical comes first: InputHandler inverts axis 0 on gamepads, whose stick reads negative when
-/// pushed up.
+/// InputHandler inverts Vertical on gamepads, whose stick reads negative when pushed up.
 /// </summary>
 public enum Axis
 {

@@ -376,7 +376,7 @@ public class PhysicsBase : MonoBehaviour
 
                     if (pb) CollideWith(pb, hit.collider);                                                      //Collides with PhysicsBase object; active if pb was detected in last if/else if statement
 
-                    hit = raycasters[i].Raycast(pos + raycasters[i].mainOrigin + n, dir, (int)ignoreLayers);    //Check for collisions (besides the predefined ignore layers) (rightside)
+                    hit = raycasters[i].Raycast(pos + raycasters[i].mainOrigin + n, dir, ignoreLayers);    //Check for collisions (besides the predefined ignore layers) (rightside)
                     if (hit.collider == null)
                     {
                         normalEffects[i] = Vector2.zero;

@@ -105,7 +105,7 @@ public class Squisher : Springer
             }
         }
         //take the average of our normals
-        baseNormal /= (float)normalCount;
+        baseNormal /= normalCount;
         // Degrees of the averaged normal. With no ground contact the average is 0/0, giving NaN,
         // and the angleChange test in FixedUpdate then fails.
         return Mathf.Atan2(baseNormal.y, baseNormal.x) * Mathf.Rad2Deg;
