@@ -200,8 +200,6 @@ public class PhysicsBase : MonoBehaviour
 
         Vector2 add = v + AddPersistentForce(angle);                        //Adds in constant downforce
 
-        Vector2 pos = (Vector2)transform.position + this.boxOffset + add;
-
         if (tethered)                                                       //Adjusts for any tethers affecting velocity
             add = AdjustForTethers(add);
 
@@ -225,9 +223,6 @@ public class PhysicsBase : MonoBehaviour
             CheckCollisions(pos2, out n);                                   
         }
 
-
-        // True only on the first step of contact.
-        bool extrapolation = normalAdjust == Vector2.zero && n != Vector2.zero;
 
         normalAdjust = n;
 
@@ -287,9 +282,6 @@ public class PhysicsBase : MonoBehaviour
                 // Pulls the future position back onto the circle. For example, 3 units from the
                 // focus with radius 2 trims 1 unit along the outward direction.
                 temp = (pos - tetherFocus[i]).normalized * (dist - tetherRadius[i]);               //Resolves distance trimming into temporary adjustment (normalized direction * overflow)
-
-                Vector2 dir1 = (temp.normalized + add.normalized);
-                float oppositeFace = dir1.x < 0 ? -1 : 1;
 
                 add -= temp;    //Trims the add vector so that the pos variable would fit within the tether
             }
