@@ -51,9 +51,9 @@ public class PianoHandler : MonoBehaviour
         for (int i = 0; i < songs.Count; i++)
         {
             int splitIndex = songs[i].IndexOf(": ");
-            string value = songs[i].Substring(splitIndex + 2);
-            string key = songs[i].Substring(0,splitIndex);
-            songDictionary.Add(value, key);
+            string songNotes = songs[i].Substring(splitIndex + 2);
+            string item = songs[i].Substring(0,splitIndex);
+            songDictionary.Add(songNotes, item);
         }
     }
 	

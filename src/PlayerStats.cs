@@ -104,9 +104,9 @@ public class PlayerStats : MonoBehaviour {
                 Bird.b.FreeBird();
                 break;
             case "answeredPhone":
-                Animator sr = GameObject.Find("Frame2").transform.Find("Phone").GetComponent<Animator>();
-                sr.Play("Telephone", 0, 0);
-                sr.enabled = false;
+                Animator phone = GameObject.Find("Frame2").transform.Find("Phone").GetComponent<Animator>();
+                phone.Play("Telephone", 0, 0);
+                phone.enabled = false;
                 break;
             case "insulin":
                 Bird.b.SetHook(true);
