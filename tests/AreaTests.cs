@@ -51,7 +51,7 @@ public class AreaTests
 	}
 
 	[Fact]
-	public void J09_WalkingIntoATransitionFadesToTheNeighbourArea()
+	public void WalkingIntoATransitionFadesToTheNeighbourArea()
 	{
 		TwoAreas();
 		NewPlayer p = NewPlayer.p;

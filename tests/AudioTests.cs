@@ -12,7 +12,7 @@ public class AudioTests
 	}
 
 	[Fact]
-	public void J20_OneShotsUsePooledSourcesAndLoopsFadeByKey()
+	public void OneShotsUsePooledSourcesAndLoopsFadeByKey()
 	{
 		Play.Area();
 		AudioClip shot = Play.Clip("clip", 0.5f), loop = Play.Clip("clip", 0.2f);

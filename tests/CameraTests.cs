@@ -5,7 +5,7 @@ using Xunit;
 public class CameraTests
 {
 	[Fact]
-	public void J10_TheCameraTakesTheEnteredBoxAndItsParallaxLayers()
+	public void TheCameraTakesTheEnteredBoxAndItsParallaxLayers()
 	{
 		NewPlayer p = Play.Area();
 		CameraMovement cam = CameraMovement.c;

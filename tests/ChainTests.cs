@@ -24,7 +24,7 @@ public class ChainTests
 	}
 
 	[Fact]
-	public void J17_ThePlayerHangsSwingsAndLetsGoOfTheChain()
+	public void ThePlayerHangsSwingsAndLetsGoOfTheChain()
 	{
 		NewPlayer p = Play.Area();
 		Chain chain = MakeChain(new Vector2(3, 7), 3);

@@ -38,7 +38,7 @@ public class CombatTests
 	}
 
 	[Fact]
-	public void J04_TheSwordHitsKnocksBackAndBreaksABox()
+	public void TheSwordHitsKnocksBackAndBreaksABox()
 	{
 		NewPlayer p = Swordsman();
 		WoodenBox box = Breakable<WoodenBox>("Crate", new Vector2(1.5f, 0.5f), 3, 2);
@@ -165,7 +165,7 @@ public class EnemyTests
 	}
 
 	[Fact]
-	public void J05_AnEnemyLeapsAtThePlayerKnocksThemBackAndBreaksToDefault()
+	public void AnEnemyLeapsAtThePlayerKnocksThemBackAndBreaksToDefault()
 	{
 		NewPlayer p = Play.Area();
 		Host.Seconds(1);

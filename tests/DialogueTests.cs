@@ -19,7 +19,7 @@ public class DialogueTests
 	static string Say() { return DialogueHandler.dh.sayBox.text; }
 
 	[Fact]
-	public void J06_TalkTypesTheLinePicksChoicesAndRunsCommands()
+	public void TalkTypesTheLinePicksChoicesAndRunsCommands()
 	{
 		NewPlayer p = Play.Area();
 		DialogueTrigger npc = Npc("Guide", 4, 2);

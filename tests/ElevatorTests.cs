@@ -44,7 +44,7 @@ public class ElevatorTests
 	}
 
 	[Fact]
-	public void J18_TheLeverReleasesTheElevatorAndLandingOnItDropsIt()
+	public void TheLeverReleasesTheElevatorAndLandingOnItDropsIt()
 	{
 		NewPlayer p = Play.Area();
 		p.hasSword = true;

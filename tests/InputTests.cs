@@ -6,7 +6,7 @@ using Xunit;
 public class InputTests
 {
 	[Fact]
-	public void J12_KeyboardAndGamepadReadThroughOneApi()
+	public void KeyboardAndGamepadReadThroughOneApi()
 	{
 		Play.Area();
 		var seen = new List<string>();

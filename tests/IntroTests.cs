@@ -6,7 +6,7 @@ using Xunit;
 public class IntroTests
 {
 	[Fact]
-	public void J21_IntroHoldsTheDarkThenFadesInAndTheTitleLeavesOnFirstMove()
+	public void IntroHoldsTheDarkThenFadesInAndTheTitleLeavesOnFirstMove()
 	{
 		Play.Fresh();
 		Host.Boot(Scenes.FirstArea);

@@ -24,7 +24,7 @@ public class ItemTests
 	static int Reactions() { return Host.Log.Count(l => l.StartsWith("You got the")); }
 
 	[Fact]
-	public void J07_ItemsAddOnceAndSetOffTheirReactions()
+	public void ItemsAddOnceAndSetOffTheirReactions()
 	{
 		Play.Area();
 		PlayerStats stats = PlayerStats.Instance;
@@ -74,7 +74,7 @@ public class ItemTests
 	}
 
 	[Fact]
-	public void J16_TheBirdFluttersInItsCageThenFollowsThePlayerAcrossLoads()
+	public void TheBirdFluttersInItsCageThenFollowsThePlayerAcrossLoads()
 	{
 		NewPlayer p = Play.Area();
 		Bird bird = MakeBird(new Vector3(6, 2, 0));

@@ -7,7 +7,7 @@ using Xunit;
 public class MenuTests
 {
 	[Fact]
-	public void J01_StartLoadsTheFirstAreaThroughTheLoaderAndFadesIn()
+	public void StartLoadsTheFirstAreaThroughTheLoaderAndFadesIn()
 	{
 		Play.Fresh();
 		Host.Boot();
@@ -38,7 +38,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void J02_MenuMovesTheSelectionAndConfirmRunsTheButton()
+	public void MenuMovesTheSelectionAndConfirmRunsTheButton()
 	{
 		Play.Menu();
 		MenuHandler menu = Object.FindObjectOfType<MenuHandler>();

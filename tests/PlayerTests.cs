@@ -5,7 +5,7 @@ using Xunit;
 public class PlayerTests
 {
 	[Fact]
-	public void J03_PlayerRunsJumpsAndLandsOnGround()
+	public void PlayerRunsJumpsAndLandsOnGround()
 	{
 		NewPlayer p = Play.Area();
 		var spine = p.GetComponentInChildren<Spine.Unity.SkeletonAnimation>();

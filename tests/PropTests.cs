@@ -6,7 +6,7 @@ using Xunit;
 public class PropTests
 {
 	[Fact]
-	public void J23_SmallPropsDoWhatTheySay()
+	public void SmallPropsDoWhatTheySay()
 	{
 		Play.Area();
 		GameObject fan = Scenes.Make("Fan", null);

@@ -31,7 +31,7 @@ public class PuzzleTests
 	}
 
 	[Fact]
-	public void J13_PianoKeysPlayNotesAndASongGivesItsItem()
+	public void PianoKeysPlayNotesAndASongGivesItsItem()
 	{
 		NewPlayer p = Play.Area();
 		PianoHandler piano = Piano();
@@ -107,7 +107,7 @@ public class PuzzleTests
 	}
 
 	[Fact]
-	public void J14_MindDoorsTakeTheSequenceAndTheButtonOpensTheMegaDoor()
+	public void MindDoorsTakeTheSequenceAndTheButtonOpensTheMegaDoor()
 	{
 		NewPlayer p = Play.Area();
 		Animator mega = Scenes.Make("Mega Door", null, typeof(Animator)).GetComponent<Animator>();
@@ -209,7 +209,7 @@ public class PuzzleTests
 	}
 
 	[Fact]
-	public void J15_TheOverlayFadesInHoldsPlayAndFadesOutOnAButton()
+	public void TheOverlayFadesInHoldsPlayAndFadesOutOnAButton()
 	{
 		NewPlayer p = Play.Area();
 		OverlayTrigger t = Play.Prop<OverlayTrigger>("Sword Sign", new Vector2(3, 1));

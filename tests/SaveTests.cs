@@ -23,7 +23,7 @@ public class SaveTests
 	}
 
 	[Fact]
-	public void J08_SaveWritesTheSlotAndLoadPutsItAllBack()
+	public void SaveWritesTheSlotAndLoadPutsItAllBack()
 	{
 		// A player whose system writes decimals with a comma gets the same file.
 		Play.WithCommaDecimals(SaveAndLoad);
@@ -68,7 +68,7 @@ public class SaveTests
 	}
 
 	[Fact]
-	public void J22_CardsLoadSortedLogOnF8AndFindTheirTarget()
+	public void CardsLoadSortedLogOnF8AndFindTheirTarget()
 	{
 		AreaWithCards();
 		Assert.Equal(new[] { 0, 1, 2 }, GameMaster.gm.comaCards.ConvertAll(c => c.id));

@@ -17,7 +17,7 @@ public class SurfaceTests
 	}
 
 	[Fact]
-	public void J19_StepsSoundAndRaiseDustFromTheSurfacesPreset()
+	public void StepsSoundAndRaiseDustFromTheSurfacesPreset()
 	{
 		NewPlayer p = Play.Area();
 		StepperLibrary.StepperObject preset = StepperLibrary.sl.stepperPresets[0];

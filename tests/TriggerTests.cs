@@ -24,7 +24,7 @@ public class TriggerTests
 	}
 
 	[Fact]
-	public void J11_TriggersFireInRangeAndComeBackByTheirRefreshMode()
+	public void TriggersFireInRangeAndComeBackByTheirRefreshMode()
 	{
 		NewPlayer p = Play.Area();
 		Play.SecondScreen();
