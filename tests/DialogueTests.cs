@@ -74,7 +74,7 @@ public class DialogueTests
 	[Fact]
 	public void ALaterTalkWithoutTheNeededItemTakesTheOtherBlock()
 	{
-		NewPlayer p = Play.Area();
+		Play.Area();
 		Npc("Guide", 1, 2);
 		PlayerStats.Instance.IncTalk("Guide", 1);
 		Host.Press(KeyCode.Space);
