@@ -451,8 +451,7 @@ namespace StandIn
 		/// <summary>Calls a method by name on every component of the object, as an animation event does.</summary>
 		public static void AnimationEvent(GameObject target, string method)
 		{
-			foreach (Component c in target.GetComponents()) Engine.Send(c, method);
+			foreach (Component c in target.GetComponents<Component>()) Engine.Send(c, method);
 		}
-		static IEnumerable<Component> GetComponents(this GameObject g) { return g.components.Where(c => !c.destroyed).ToList(); }
 	}
 }

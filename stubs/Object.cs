@@ -67,14 +67,8 @@ namespace UnityEngine
 		public string tag = "Untagged";
 
 		public GameObject(string name) : this(name, new Type[0]) { }
-		public GameObject(string name, params Type[] types)
+		public GameObject(string name, params Type[] types) : this(name, new Transform())
 		{
-			this.name = name;
-			tf = new Transform();
-			tf.go = this;
-			components.Add(tf);
-			sceneData = Engine.BuildScene;
-			Engine.gameObjects.Add(this);
 			foreach (Type t in types) AddComponent(t);
 		}
 		internal GameObject(string name, Transform t)
@@ -196,7 +190,7 @@ namespace UnityEngine
 				if (enabledFlag == value) return;
 				enabledFlag = value;
 				MonoBehaviour mb = this as MonoBehaviour;
-				if (mb != null && mb.awoken && go.activeInHierarchy && !destroyed)
+				if (mb != null && mb.awoken && go.activeInHierarchy)
 					Engine.Send(mb, value ? "OnEnable" : "OnDisable");
 			}
 		}
