@@ -88,8 +88,11 @@ public static class Play
 	/// <summary>A blank sound of the given length.</summary>
 	public static AudioClip Clip(string name, float seconds = 1) { return AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false); }
 
+	/// <summary>The pooled sources playing the clip of that name.</summary>
+	public static AudioSource[] Sources(string clip) { return AudioPool.ap.GetComponentsInChildren<AudioSource>().Where(s => s.isPlaying && s.clip.name == clip).ToArray(); }
+
 	/// <summary>A pooled source is playing the clip of that name.</summary>
-	public static bool Sounding(string clip) { return AudioPool.ap.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip); }
+	public static bool Sounding(string clip) { return Sources(clip).Length > 0; }
 
 	/// <summary>Reads a field the scripts keep to themselves.</summary>
 	public static T Field<T>(object target, string name)
@@ -138,8 +141,7 @@ public static class Play
 		g.transform.SetParent(GameObject.Find("Layer").transform, false);
 		g.transform.position = at;
 		foreach (Type t in more) g.AddComponent(t);
-		T c = g.AddComponent<T>();
-		return c;
+		return g.AddComponent<T>();
 	}
 
 	/// <summary>A box collider on a layer, as level geometry.</summary>

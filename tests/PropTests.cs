@@ -44,7 +44,7 @@ public class PropTests
 		Assert.Equal(0, fan.transform.eulerAngles.z);
 		Host.Seconds(0.1f);
 		Assert.Equal(360 - 1.5f, fan.transform.eulerAngles.z, 2);
-		Assert.Single(AudioPool.ap.GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip.name == "tick");
+		Assert.Single(Play.Sources("tick"));
 		Play.NoErrors();
 	}
 }

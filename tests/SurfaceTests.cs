@@ -38,10 +38,10 @@ public class SurfaceTests
 		spine.state.FireEvent("Jump");
 		Assert.True(Play.Sounding("blank"));
 		spine.state.FireEvent("Land");
-		Assert.Equal(3, AudioPool.ap.GetComponentsInChildren<AudioSource>().Count(s => s.isPlaying && s.clip.name == "step"));
+		Assert.Equal(3, Play.Sources("step").Length);
 		// An animation may call a new surface before its Start.
 		Play.Box("Step", new Vector2(-10, 0), Vector2.one, "Ground").AddComponent<Stepper>().AdvanceSound(Soundtype.land);
-		Assert.Equal(4, AudioPool.ap.GetComponentsInChildren<AudioSource>().Count(s => s.isPlaying && s.clip.name == "step"));
+		Assert.Equal(4, Play.Sources("step").Length);
 		Play.NoErrors();
 	}
 

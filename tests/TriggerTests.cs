@@ -7,8 +7,6 @@ using Xunit;
 
 public class TriggerTests
 {
-	static AudioSource[] Sources(string clip) { return AudioPool.ap.GetComponentsInChildren<AudioSource>().Where(s => s.isPlaying && s.clip.name == clip).ToArray(); }
-
 	internal static T Trig<T>(string name, float x, float range, TriggerRefresh refresh, params System.Type[] more) where T : Trigger
 	{
 		T t = Play.Prop<T>(name, new Vector2(x, 1), more);
@@ -48,7 +46,7 @@ public class TriggerTests
 		Assert.True(PlayerStats.FindTrigger(permanent));
 		Play.Visit(p, 11, 3);
 		Assert.True(persistent.gameObject.activeSelf);
-		Assert.Equal(3, Sources("hum").Length);
+		Assert.Equal(3, Play.Sources("hum").Length);
 		Play.Visit(p, 14);
 		Assert.True(elsewhere.gameObject.activeSelf);
 
@@ -179,15 +177,15 @@ public class TriggerTests
 
 		Play.Visit(p, 5);
 		Host.Seconds(0.5f);
-		AudioSource w = Sources("wind").Single();
+		AudioSource w = Play.Sources("wind").Single();
 		Assert.True(w.loop);
 		Assert.InRange(w.volume, 0.4f, 0.6f);
 		Play.Visit(p, 13);
-		Assert.Equal(0.4f, Sources("river").Single().volume, 2);
+		Assert.Equal(0.4f, Play.Sources("river").Single().volume, 2);
 		Play.Visit(p, 14);
-		Assert.Equal(0.6f, Sources("river").Single().volume, 2);
+		Assert.Equal(0.6f, Play.Sources("river").Single().volume, 2);
 		Play.Visit(p, -5);
-		AudioSource b = Sources("bell").Single();
+		AudioSource b = Play.Sources("bell").Single();
 		Assert.Equal(0.5f, b.volume);
 		Assert.True(b.panStereo < 0);
 		Play.NoErrors();
